@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Tangent.Game;
 using TangentFramework;
 using RennoTro;
-using UnityEngine.Rendering;
 
 public class ATBattleManager : BattleManager
 {
@@ -167,7 +166,7 @@ public class ATBattleManager : BattleManager
                 // This is the same lookup as above, so it is never null here and the NORMAL
                 // fallback is not reached.
                 CharacterEquipmentInfo moveType = MonoSingleton<CharacterEquipmentInfoTableMgr>.instance.GetCharacterEquipData(itemInfo.ItemId);
-                param.SetEnemyMoveType(moveType == null ? CharacterEquipmentInfoTableMgr.MoveType.NORMAL : moveType.MoveType);
+                param.SetEnemyMoveType(moveType == null ? CharacterEquipmentInfoTableMgr.MoveType.Normal : moveType.MoveType);
             }
 
             StatInfo itemStat = MonoSingleton<ItemTableMgr>.instance.GetItemStat(itemInfo.ItemId, 1, itemInfo.ListItemAbility.Count == 0 ? ItemTableMgr.ItemAbility_EnhanceType.None : itemInfo.ListItemAbility[0].EnhanceType);
@@ -354,7 +353,7 @@ public class ATBattleManager : BattleManager
         }
 
         // 예약되있던 포탈제거
-        for (PlatformBuilder.RESERVEED_TYPE i = PlatformBuilder.RESERVEED_TYPE.PORTAL; i < PlatformBuilder.RESERVEED_TYPE.COUNT; ++i)
+        for (PlatformBuilder.RESERVEED_TYPE i = PlatformBuilder.RESERVEED_TYPE.PORTAL; i < PlatformBuilder.RESERVEED_TYPE.NONE; ++i)
         {
             DynamicPlatform.Instance.m_builder.CancelReservedItem(i);
         }
@@ -627,7 +626,7 @@ public class ATBattleManager : BattleManager
         if (cutScene)
         {
             m_runner.StopRunning();
-            m_cutScene.StartCutScene(ingameManager.IsTutorial() ? ATInGameCutScene.Phase.ENTER : ATInGameCutScene.Phase.START);
+            m_cutScene.StartCutScene(ingameManager.IsTutorial() ? ATInGameCutScene.Phase.StartPhase1 : ATInGameCutScene.Phase.StartPhase3);
         }
         else
         {
@@ -986,7 +985,7 @@ public class ATBattleManager : BattleManager
         return curNormalPlatformType;
     }
 
-    public void ChangeCharacter(int characterId, bool revival)
+    public void ChangeCharacter(int characterId, bool revival = false)
     {
         if (changeCharacter_co != null)
         {

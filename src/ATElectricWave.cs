@@ -31,6 +31,7 @@ public class ATElectricWave : ATInGameObject {
             ROTATION2,
             THUNDER,
             THUNDERMISSALE,
+            INSTANT_TARGET,
             MAX,
         }
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using PlayerData;
-using TangentFramework.HttpNetwork;
+using static PlayerData;
+using static TangentFramework.HttpNetwork;
 
 /// <summary>
 /// Contract for every server call the client makes; each method sends one request and reports the

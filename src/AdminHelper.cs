@@ -1,6 +1,6 @@
 using UnityEngine;
 using RennoTro;
-using TangentFramework.HttpNetwork;
+using static TangentFramework.HttpNetwork;
 
 /// <summary>
 /// Debug overlay. It shows an admin popup button while isValid is true, and a user id and FPS label

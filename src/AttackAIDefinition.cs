@@ -1,7 +1,6 @@
 using Tangent.Game;
 using System.Collections.Generic;
 using UnityEngine;
-using Tangent.Util;
 using DG.Tweening;
 using RennoTro;
 

@@ -926,7 +926,7 @@ internal class ShooterAI : AttackAI
                 Tangent.Game.InGameObject bullet = null;
                 if (tom)
                 {
-                    if (tom.m_character == TomRunnerController.Character.Tom)
+                    if (tom.m_character == TomRunnerController.Character.Finn)
                     {
                         bullet = Launch(tom.GetMissile(), bulletStartPosition,
                         bulletStartPosition + (rotateToVector / TopDirLength) * 50f, 100f);

@@ -1,7 +1,6 @@
 using System;
 using RennoTro;
 using UnityEngine;
-using UnityEngine.TestTools;
 
 
 /// <summary>

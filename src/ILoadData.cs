@@ -1,5 +1,5 @@
 using UnityEngine;
-using CustomNetwork;
+using static CustomNetwork;
 
 /// <summary>
 /// This is the contract for table loaders. ClearData should leave the loader ready for LoadData to

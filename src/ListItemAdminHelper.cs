@@ -4,9 +4,8 @@ using Tangent.Game;
 using UnityEngine;
 using UnityEngine.UI;
 using TangentFramework;
-using TangentFramework.Utility;
-using CustomNetwork;
-using TangentFramework.HttpNetwork;
+using static CustomNetwork;
+using static TangentFramework.HttpNetwork;
 
 public class ListItemAdminHelper : ListItem
 {

@@ -1,8 +1,7 @@
 using RennoTro;
 using UnityEngine;
 using UnityEngine.UI;
-using TangentFramework.Utility;
-using TangentFramework.HttpNetwork;
+using static TangentFramework.HttpNetwork;
 
 public class ListItemAttendance : ListItem
 {

@@ -1,10 +1,8 @@
 #region using
 
 using System.Text;
-using elsarix;
 using RennoTro;
 using Tangent.Game;
-using Tangent.Language;
 using UnityEngine;
 using UnityEngine.UI;
 

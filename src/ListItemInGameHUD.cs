@@ -2,10 +2,8 @@
 
 using System;
 using System.Globalization;
-using elsarix;
 using RennoTro;
 using Tangent.Game;
-using Tangent.Language;
 using UnityEngine;
 using UnityEngine.UI;
 

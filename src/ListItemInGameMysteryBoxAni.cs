@@ -1,7 +1,6 @@
 #region using
 
 using DG.Tweening;
-using elsarix;
 using RennoTro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 #region using
 
-using elsarix;
 using RennoTro;
 using UnityEngine;
 using UnityEngine.UI;

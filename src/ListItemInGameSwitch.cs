@@ -1,7 +1,6 @@
 #region using
 
 using System;
-using elsarix;
 using RennoTro;
 using Tangent;
 using Tangent.Game;
@@ -323,7 +322,7 @@ public class ListItemInGameSwitch : ListItem
 
 	private bool checkTagHeal()
 	{
-		if (((ATBattleManager)Tangent.Game.BattleManager.Instance).GetMode() != EBattleMode.NORMAL)
+		if (((ATBattleManager)Tangent.Game.BattleManager.Instance).GetMode() != ATBattleManager.MODE.NORMAL)
 		{
 			return false;
 		}

@@ -3,8 +3,9 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using RennoTro;
 using TangentFramework;
+using static TangentFramework.HttpNetwork;
 using System;
-using CustomNetwork;
+using static CustomNetwork;
 
 public class ListItemMail : RennoTro.ListItem
 {

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using TangentFramework;
+using static TangentFramework.HttpNetwork;
 
 /// <summary>
 /// This row serves both the medal shop and the StageShop popup. init switches its references to the

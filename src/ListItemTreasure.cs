@@ -239,7 +239,7 @@ public class ListItemTreasure : ListItem
 	/// For the book, item may be null (not owned) and info is then needed for the icon. For other
 	/// types, a null item keeps the previous TreasureInfo.
 	/// </summary>
-	public void SetInven(InvenTreaureType inventype, PlayerData.UserTreasureItem item, ItemInfo info = null, bool isEvolove = false)
+	public void SetInven(InvenTreaureType inventype, PlayerData.UserTreasureItem item = null, ItemInfo info = null, bool isEvolove = false)
 	{
 		InvenType = inventype;
 		IsEvolove = isEvolove;

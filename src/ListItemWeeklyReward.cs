@@ -57,16 +57,16 @@ public class ListItemWeeklyReward : ListItem
 		{
 			return;
 		}
-		// Boss bounds are either raw (10919) or stored in hundredths: MinValue 150 shows 1.5 with
+		// Total-ranking bounds are either raw (10919) or stored in hundredths: MinValue 150 shows 1.5 with
 		// 10929, and 200 shows 2 with the whole-number message 10931. A zero minimum shows the
 		// upper bound alone.
-		if (m_info.Type == RankingTableMgr.RankingInfo_Type.Boss)
+		if (m_info.Type == RankingTableMgr.RankingType.Total)
 		{
 			string empty = string.Empty;
 			int num = 0;
 			float num2 = m_info.MinValue;
 			float num3 = m_info.MaxValue;
-			if (m_info.MinValueCalcMethod == RankingTableMgr.RankingInfo_MinValueCalcMethod.Original)
+			if (m_info.MinValueCalcMethod == RankingTableMgr.RankMethod.Absolute)
 			{
 				num = 10919;
 			}
@@ -80,7 +80,7 @@ public class ListItemWeeklyReward : ListItem
 				}
 			}
 			empty = LocalizationMgr.GetMessage(num, num2);
-			if (m_info.MaxValueCalcMethod == RankingTableMgr.RankingInfo_MaxValueCalcMethod.Original)
+			if (m_info.MaxValueCalcMethod == RankingTableMgr.RankMethod.Absolute)
 			{
 				num = 10919;
 			}

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
 using TangentFramework;
-using CustomNetwork;
+using static CustomNetwork;
 using System.Linq;
 using RennoTro;
 
@@ -1202,7 +1202,7 @@ public class Local_PlayerDataStream : AbstractPlayerDataStream
 
 			if (remain.TotalSeconds > 0)
 			{
-				NativeHelperContainer.pushHelper.CreateScheduledNotifications((int)remain.TotalSeconds, GameDefine.AppName, GachaMessage, (gachaId == 1) ? PushHelper.PushId.FREE_NORMAL_GACHA : PushHelper.PushId.FREE_MEDAL_GACHA, null, GameDefine.UTNotificationProfile);
+				NativeHelperContainer.pushHelper.CreateScheduledNotifications((int)remain.TotalSeconds, GameDefine.AppName, GachaMessage, (gachaId == 1) ? PushHelper.PushId.FreeDrawTreasure : PushHelper.PushId.FreeDrawCharacter, null, GameDefine.UTNotificationProfile);
 			}
         }
 
@@ -2023,7 +2023,7 @@ public class Local_PlayerDataStream : AbstractPlayerDataStream
 		// 리스트가 0 이면 리스트를 초기화 한 후 저장.
 		if (list.Count == 0)
 		{
-			for(AttendanceRewardTableMgr.AttendanceRewawrd_Type i=AttendanceRewardTableMgr.AttendanceRewawrd_Type.Day25; i<AttendanceRewardTableMgr.AttendanceRewawrd_Type.Day3; i++)
+			for(AttendanceRewardTableMgr.AttendanceRewawrd_Type i=AttendanceRewardTableMgr.AttendanceRewawrd_Type.Day25; i<AttendanceRewardTableMgr.AttendanceRewawrd_Type.None; i++)
 			{
 				List<AttendanceRewardInfo> info = AttendanceRewardTableMgr.instance.GetAttendanceRewardList(i);
 				

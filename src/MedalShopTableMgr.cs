@@ -1,7 +1,7 @@
 using UnityEngine;
 using TangentFramework;
 using RennoTro;
-using DataGID;
+using static DataGID;
 using System.Collections.Generic;
 
 public class MedalShopInfo

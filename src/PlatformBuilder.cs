@@ -4,7 +4,6 @@ using RennoTro;
 
 using System.Collections.Generic;
 using Tangent.Game;
-using ATSDK;
 
 public class PlatformBuilder : MonoBehaviour
 {

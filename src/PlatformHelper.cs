@@ -1,13 +1,11 @@
-using Facebook.Unity;
 using RennoTro;
 using LitJson;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using TangentFramework.HttpNetwork;
+using static TangentFramework.HttpNetwork;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 
 /// <summary>
 /// Bridges the game and the Android native messenger SDK. Native login, token and KA-header results

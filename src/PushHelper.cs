@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System;
 using UTNotifications;
 using RennoTro;
-using TangentFramework.HttpNetwork;
+using static TangentFramework.HttpNetwork;
 
 /// <summary>
 /// Schedules local reminders through UTNotifications and forwards the push registration id to the

@@ -1,4 +1,4 @@
-using DataGID;
+using static DataGID;
 using System.Collections.Generic;
 using TangentFramework;
 using UnityEngine;

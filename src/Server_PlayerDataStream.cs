@@ -592,7 +592,7 @@ public class Server_PlayerDataStream : AbstractPlayerDataStream
                 if (RandomDailyQuestId.Length > 0)
                 {
                     QuestInfo questinfo = MonoSingleton<QuestTableMgr>.instance.GetQuestInfo(RefreshQuestList[i].QuestId);
-                    if (questinfo.Type == QuestTableMgr.Quest_Type.Daily)
+                    if (questinfo.Type == QuestTableMgr.Quest_Type.RandomDaily)
                     {
                         for (int z = 0; z < RandomDailyQuestId.Length; ++z)
                         {
@@ -1212,8 +1212,8 @@ public class Server_PlayerDataStream : AbstractPlayerDataStream
         {
             QuestInfo questinfo = MonoSingleton<QuestTableMgr>.instance.GetQuestInfo(userBehavior.m_QuestId);
             CustomNetwork.UpdateQuestinfo param = new CustomNetwork.UpdateQuestinfo();
-            // The quest type is sent as the enum name, for example Quest_Type.Daily becomes
-            // "Daily". Every id must exist in QuestTableMgr, because GetQuestInfo's result is used
+            // The quest type is sent as the enum name, for example Quest_Type.RandomDaily becomes
+            // "RandomDaily". Every id must exist in QuestTableMgr, because GetQuestInfo's result is used
             // without a null check.
             param.questtype = questinfo.Type.ToString();
             param.questid = userBehavior.m_QuestId;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using DataGID;
+using static DataGID;
 using TangentFramework;
 using UnityEngine;
 

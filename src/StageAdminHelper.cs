@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System;
 using UnityEngine.UI;
 using RennoTro;
-using ConditionsSystem;
 #if UNITY_ANDROID
     using SimpleJSON;
 #endif

@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using static TangentFramework.HttpNetwork;
 using DG.Tweening;
-using TangentFramework.HttpNetwork;
 using RennoTro;
 using System.Linq;
 

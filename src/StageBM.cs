@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System;
-using CustomNetwork;
+using static CustomNetwork;
 using RennoTro;
 
 /// <summary>

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using DG.Tweening;
 using System;
 using System.Collections.Generic;
-using TangentFramework.HttpNetwork;
+using static TangentFramework.HttpNetwork;
 
 
 /// <summary>

@@ -2,7 +2,7 @@ using RennoTro;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using TangentFramework.HttpNetwork;
+using static TangentFramework.HttpNetwork;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,11 +1,11 @@
-using CustomNetwork;
+using static CustomNetwork;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using RennoTro;
 using TangentFramework;
-using TangentFramework.HttpNetwork;
+using static TangentFramework.HttpNetwork;
 using UnityEngine;
 using UnityEngine.UI;
 

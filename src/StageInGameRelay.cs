@@ -2,8 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using RennoTro;
-using AssetBundles;
-using CustomNetwork;
+using static CustomNetwork;
 
 /// <summary>
 /// Screen shown after a failed run where the player picks another owned character to continue; the

@@ -3,8 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using RennoTro;
-using CustomNetwork;
-using AssetBundles;
+using static CustomNetwork;
 
 /// <summary>
 /// Popup for turning a chosen number of one stored item into extract materials; PopupCallback gets

@@ -4,7 +4,7 @@ using RennoTro;
 using System.Collections.Generic;
 using System;
 using System.Collections;
-using TangentFramework.HttpNetwork;
+using static TangentFramework.HttpNetwork;
 
 /// <summary>
 /// Inventory popup with two modes: single selection (extract or use one item) and multi selection

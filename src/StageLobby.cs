@@ -7,8 +7,8 @@ using TangentFramework;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using CustomNetwork;
-using TangentFramework.HttpNetwork;
+using static CustomNetwork;
+using static TangentFramework.HttpNetwork;
 using UnityEngine.EventSystems;
 using DG.Tweening;
 
@@ -355,7 +355,7 @@ public class StageLobby : Stage, IListener
                 break;
             case "sp_obj_InviteBtn":
                 OpenUserBevaior("StageFriend");
-                MonoSingleton<StageMgr>.instance.OpenPopup("StageFriend", UTIL.Hash("Type", GameDefine.bUseFaceBook ? StageFriend.FriendsItemType.FacebookInvite : StageFriend.FriendsItemType.KakaotalkInvite), (str) =>
+                MonoSingleton<StageMgr>.instance.OpenPopup("StageFriend", UTIL.Hash("Type", GameDefine.bUseFaceBook ? StageFriend.FriendsItemType.FaceBookInvte : StageFriend.FriendsItemType.KaKaoInvite), (str) =>
                 {
                 });
                 break;
@@ -806,7 +806,7 @@ public class StageLobby : Stage, IListener
     /// Grades 0 to 3 map to the Common, Rare, Unique and Epic frame and text colours. Any other
     /// grade leaves the frame unchanged.
     /// </summary>
-    public void SetIcon_ItemIconColorSet_Handler(int Grade, Image frame, Text iconname)
+    public void SetIcon_ItemIconColorSet_Handler(int Grade, Image frame, Text iconname = null)
     {
         switch (Grade)
         {

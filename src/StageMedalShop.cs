@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using RennoTro;
 using UnityEngine.UI;
-using TangentFramework.HttpNetwork;
+using static TangentFramework.HttpNetwork;
 
 /// <summary>
 /// Medal shop popup. Stock is fetched from the server on open, and again whenever the local

@@ -7,9 +7,8 @@ using UnityEngine.UI;
 
 using RennoTro;
 
-using HighwayStarExcavation;
 
-using TangentFramework.HttpNetwork;
+using static TangentFramework.HttpNetwork;
 
 /// <summary>
 /// Settings popup. Toggle states are held in m_OptionState. Push-id and Kakao message settings are

@@ -1,8 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TangentFramework.HttpNetwork;
-using CustomNetwork;
-using CustomPacket;
+using static TangentFramework.HttpNetwork;
+using static CustomNetwork;
 using RennoTro;
 
 /// <summary>

@@ -3,9 +3,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using TangentFramework.HttpNetwork;
-using CustomNetwork;
-using CustomPacket;
+using static TangentFramework.HttpNetwork;
+using static CustomNetwork;
 using RennoTro;
 
 /// <summary>

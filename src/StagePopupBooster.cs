@@ -1,9 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using TangentFramework.HttpNetwork;
-using CustomPacket;
-using CustomNetwork;
+using static TangentFramework.HttpNetwork;
+using static CustomNetwork;
 using RennoTro;
 
 /// <summary>

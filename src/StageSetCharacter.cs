@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using RennoTro;
 using UnityEngine.UI;
 using System;
-using TangentFramework.HttpNetwork;
+using static TangentFramework.HttpNetwork;
 
 public class StageSetCharacter : RennoTro.Stage, IListener
 {
@@ -490,7 +490,7 @@ public class StageSetCharacter : RennoTro.Stage, IListener
     }
 
     // UI
-    public void SetButtonState(GameObject btn, bool Ison = true)
+    public void SetButtonState(GameObject btn = null, bool Ison = true)
     {
         // Both purchase buttons are hidden first; only the button passed in is shown again. A null
         // btn leaves both hidden and uses message 10220.

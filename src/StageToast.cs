@@ -2,11 +2,10 @@ using System;
 using System.Collections;
 using UnityEngine;
 using RennoTro;
-using RennoTro.UTIL;
-using TangentFramework.HttpNetwork;
+using static RennoTro.UTIL;
+using static TangentFramework.HttpNetwork;
 using UnityEngine.UI;
 using DG.Tweening;
-using Lean;
 
 /// <summary>
 /// Toast popup that shows a message for MaxTime seconds, fades out over a further 0.5 seconds, then

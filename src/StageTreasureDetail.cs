@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using RennoTro;
-using RennoTro.UTIL;
-using TangentFramework.HttpNetwork;
+using static RennoTro.UTIL;
+using static TangentFramework.HttpNetwork;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
 using RennoTro;
-using RennoTro.UTIL;
-using TangentFramework.HttpNetwork;
+using static RennoTro.UTIL;
+using static TangentFramework.HttpNetwork;
 using UnityEngine;
 using UnityEngine.UI;
 

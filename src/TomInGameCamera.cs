@@ -78,7 +78,7 @@ public class TomInGameCamera : Actor {
     /// Starts the transition from the current base pose and keeps the current look offset.
     /// LateUpdate then replaces the target pose every frame.
     /// </summary>
-    public void SetCameraTransformOverride(Transform target, bool useForward, float transitionDuration, bool cutscene = false)
+    public void SetCameraTransformOverride(Transform target, bool useForward = true, float transitionDuration = 1f, bool cutscene = false)
     {
         m_useFollowingTransformForward  = useForward;
         m_followingTransformTarget      = target;
@@ -163,7 +163,7 @@ public class TomInGameCamera : Actor {
                         }
                         else
                         {
-                            if(runner.m_movingType == RunnerController.MOVING_TYPE.END)
+                            if(runner.m_movingType == TomRunnerController.MOVING_TYPE.MAX)
                             {
                                 camSpeed = 100f;
                                 newPosition = targetPosition.y - TomRunnerController.sphereRadius;
@@ -205,7 +205,7 @@ public class TomInGameCamera : Actor {
                 {
                     bool isTunnelMini = platformNode.name == "tunnel_mini";
 
-                    bool onNormalGround = runner.m_movingType == RunnerController.MOVING_TYPE.END || runner.IsPogo();
+                    bool onNormalGround = runner.m_movingType == TomRunnerController.MOVING_TYPE.MAX || runner.IsPogo();
 
                     // Each step guards against null, so a platform with no object list or with
                     // null names counts as having no fence.
@@ -465,7 +465,7 @@ public class TomInGameCamera : Actor {
     /// </summary>
     public void  SetMode(ATBattleManager.MODE mode)
     {
-        if (mode == ATBattleManager.MODE.RUN)
+        if (mode == ATBattleManager.MODE.NORMAL)
         {
             m_currentModeDefaultView = VIEW.NORMAL;
         }

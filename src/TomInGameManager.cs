@@ -315,7 +315,7 @@ public class TomInGameManager : InGameManager, IListener
 
     public InGameObject AddItem(Vector3 pos, int id)
     {
-        InGameObject result = DynamicPlatform.Instance.m_builder.AddItem(pos, GetItemInfo(id).PrefabName);
+        InGameObject result = DynamicPlatform.Instance.m_builder.AddItem(pos, GetItemInfo(id).PrefabName, null);
         return result;
     }
 

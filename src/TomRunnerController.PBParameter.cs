@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Tangent.Game;
+using RennoTro;
 
 /// <summary>
 /// Skill factory: 2 second start phase, an end time of -1, range 10, and the given value and

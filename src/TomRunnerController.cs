@@ -39,7 +39,7 @@ public class TomRunnerController : ATCharacter
 				this.portalSystemType = data.Type;
 				this.ableReduce = data.AbleReduceValue;
 				TomRunnerController mainCharacter = ((TomInGameManager)InGameManager.Instance).GetMainCharacter();
-				if (this.portalSystemType == PortalChangeSystemTableMgr.Type.PortalSystem)
+				if (this.portalSystemType == PortalChangeSystemTableMgr.Type.Hp)
 				{
 					// Portal-system mode starts at full virtual HP from the table value, or the
 					// base max HP when the value is 0. It drains at the base rate only if the
@@ -1211,7 +1211,7 @@ public class TomRunnerController : ATCharacter
 		}
 		else
 		{
-			CLog.LogError("Not found", new object[0]);
+			CLog.LogError("Not found");
 		}
 	}
 
@@ -3636,7 +3636,7 @@ public class TomRunnerController : ATCharacter
 		{
 			this.SetRoll(false);
 		}
-		((ATBattleManager)BattleManager.Instance).AddInputCount((!left) ? TomInGameInputManager.InputType.Move_Right : TomInGameInputManager.InputType.Move_Left);
+		((ATBattleManager)BattleManager.Instance).AddInputCount((!left) ? TomInGameInputManager.InputType.Right : TomInGameInputManager.InputType.Left);
 	}
 
 	private bool isBoarding

@@ -1,7 +1,7 @@
 using System;
 using TangentFramework;
 using System.Collections.Generic;
-using DataGID;
+using static DataGID;
 using UnityEngine;
 
 /// <summary>

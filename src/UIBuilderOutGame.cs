@@ -2,11 +2,11 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using RennoTro;
-using TangentFramework.HttpNetwork;
+using static TangentFramework.HttpNetwork;
 using System;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using CustomNetwork;
+using static CustomNetwork;
 
 public class UIBuilderOutGame : UIBuilder, IListener
 {

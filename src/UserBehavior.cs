@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using MiniJSON;
-using Boomlagoon.JSON;
 
 using RennoTro;
-using TangentFramework.HttpNetwork;
+using static TangentFramework.HttpNetwork;
 
 
 [System.Serializable]
@@ -250,7 +248,7 @@ public class UserBehaviorMgr : MonoSingleton< UserBehaviorMgr >
 		UpdateUserBehavior(questlist, eventquestlist);
 	}
 	
-	public void ImmediatelyCompleteUserBehavior(int questId, Action<bool> callback)
+	public void ImmediatelyCompleteUserBehavior(int questId, Action<bool> callback = null)
 	{
 		// Quests that are already cleared or still locked return without calling the callback.
 		if(MonoSingleton<PlayerData>.instance.IsClearQuest(questId))
@@ -272,7 +270,7 @@ public class UserBehaviorMgr : MonoSingleton< UserBehaviorMgr >
 		List<UserBehavior> questlist = new List<UserBehavior>();
 		questlist.Add(questBehavior);
 
-		PlayerDataMgr.OnResult onReceiveQuest = (p1, success1) =>
+		AbstractPlayerDataStream.OnResult onReceiveQuest = (p1, success1) =>
 		{
 			GAHelper.GALogEvent(GAHelper.GAEventCategory.Quest, "GetReward", info.Type.ToString(), info.Id);
 
@@ -282,7 +280,7 @@ public class UserBehaviorMgr : MonoSingleton< UserBehaviorMgr >
 		
 		// Quests with no postcondition have nothing to count, so they skip the update step and are
 		// completed directly.
-		if(info.Postcondition.Type == QuestTableMgr.PostconditionType.NONE )
+		if(info.Postcondition.Type == QuestTableMgr.PostconditionType.None )
 		{
 			// 로그인 보상 같은 녀석들은 바로 클리어
 			MonoSingleton<PlayerDataMgr>.instance.CompleteQuest(info.Type.ToString(), info.Id, onReceiveQuest);
@@ -290,7 +288,7 @@ public class UserBehaviorMgr : MonoSingleton< UserBehaviorMgr >
 		else
 		{
 			// UpdateQuest의 성공유무를 최종적으로 아웃 게임 UpdateUserBehavior에서만 체크하고 결과 활용
-			PlayerDataMgr.OnResult onUpdateQuest = (p, success) =>
+			AbstractPlayerDataStream.OnResult onUpdateQuest = (p, success) =>
 			{
 				if(success)
 				{

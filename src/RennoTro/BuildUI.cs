@@ -80,7 +80,7 @@ namespace RennoTro
             }
         }
 
-        public GameObject CreateCanvas(string name, RenderMode renderMode, Camera maincamara, int sortOrder, CanvasScaler.ScaleMode scaleMode, Vector2 referenceResolution, CanvasScaler.ScreenMatchMode screenMatchMode, float matchWidthOrHeight)
+        public GameObject CreateCanvas(string name, RenderMode renderMode, Camera maincamara, int sortOrder, CanvasScaler.ScaleMode scaleMode = CanvasScaler.ScaleMode.ConstantPixelSize, Vector2 referenceResolution = default(Vector2), CanvasScaler.ScreenMatchMode screenMatchMode = CanvasScaler.ScreenMatchMode.MatchWidthOrHeight, float matchWidthOrHeight = 0f)
         {
             GameObject gb;
             // Reuses an existing scene object of this name, so calling again reconfigures the same

@@ -389,7 +389,7 @@ namespace RennoTro
             open_co = StartCoroutine(openPopup(stageName, hash, callback, _isNotAbleToClosePopupBeforeHandling));
         }
 
-        public void CloseCurPopup(bool openStageWhenLastPopupIsClosed, bool justWantToClosePopup = true)
+        public void CloseCurPopup(bool openStageWhenLastPopupIsClosed = true, bool justWantToClosePopup = true)
         {
             open_co = null;
 
@@ -447,7 +447,7 @@ namespace RennoTro
         /// The do-while closes once even when the stack is empty. With the flag true, that still
         /// calls SetCurStage.
         /// </summary>
-        public void CloseAllPopup(bool isOpenStageWhenLastPopupIsClosed)
+        public void CloseAllPopup(bool isOpenStageWhenLastPopupIsClosed = true)
         {
             setBlind(true);
             CurOpenPopupCheck = false;

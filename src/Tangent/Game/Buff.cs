@@ -1,6 +1,5 @@
 using UnityEngine;
 using Tangent;
-using Tangent.UI;
 
 namespace Tangent.Game
 {

@@ -1,0 +1,6 @@
+// How a mailed item was obtained.
+public enum CouponType
+{
+    NONE,
+    BUY,
+}

@@ -1,0 +1,5 @@
+// Short names for GamePath.EnumServerType values.
+public static class ServerType
+{
+    public const GamePath.EnumServerType Dev = GamePath.EnumServerType.Dev;
+}

@@ -1,0 +1,39 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Game.Tests
+{
+    /// <summary>Runs the README's start (the built Game program) with commands on standard input, as a player would.</summary>
+    public static class Start
+    {
+        public static string NewDataDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        public static string Run(string dataDir, string commands, string args = "", string serverUrl = null)
+        {
+            var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Game.dll") + "\" " + args)
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                WorkingDirectory = dataDir,
+            };
+            info.Environment["GAME_DATA_DIR"] = dataDir;
+            info.Environment["GAME_SERVER_URL"] = serverUrl ?? "";
+            using (Process process = Process.Start(info))
+            {
+                var error = process.StandardError.ReadToEndAsync();
+                process.StandardInput.Write(commands.Replace(";", "\n") + "\nquit\n");
+                process.StandardInput.Close();
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output + error.Result;
+            }
+        }
+    }
+}
