@@ -27,7 +27,7 @@ public class PlatformHelper : MonoBehaviour
     /// </summary>
     public const int kakao_max_todayinvite_count = 30;
     public const int kakao_max_todaygamemsg_count = 50;
-    private const string kakaoAPIDomain = "https://game-kapi.kakao.com/";
+    private static readonly string kakaoAPIDomain = GamePath.ServerUrl + "/kakao/";
 
     /// <summary>
     /// Sent as the "KA" header by SetKakao. It has to be set before SetKakao runs, because the

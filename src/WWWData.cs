@@ -22,9 +22,14 @@ public class WWWData
         return GameDefine.IsTableEncodedAsJson ? Utils.GetInstance_Docs<T>(dataString) : Utils.GetInstance_Docs<T>(Lines);
     }
 
+    // Loader's sample sheet: driveKey names the table bundle in StreamingAssets that holds the table gid.
     public static void RequestReadFromGoogleDrive(string driveKey, long gid, Callback callback)
     {
-        RequestReadFromGoogleDrive(gid, callback);
+        AssetBundle bundle = AssetBundle.LoadFromFile(GamePath.GetStreamingAssetForder(false) + driveKey);
+        TextAsset asset = bundle != null ? bundle.LoadAsset<TextAsset>(gid.ToString()) : null;
+        if (asset == null)
+            CLog.LogError("WWWData / table " + gid + " is not in the bundle " + driveKey);
+        callback(new WWWData(asset != null ? asset.text : string.Empty));
     }
 
     public static void RequestReadFromGoogleDrive(long gid, Callback callback)

@@ -16,6 +16,8 @@ namespace TangentFramework
 
         public class Packet
         {
+            // Case-sensitive: LoginInfo has both relaycharacterId and RelayCharacterId.
+            static readonly JsonSerializerOptions ReplyOptions = new JsonSerializerOptions(Utils.JsonOptions) { PropertyNameCaseInsensitive = false };
             public int ERROR;
             internal string url;
             internal WWWForm form;
@@ -37,7 +39,7 @@ namespace TangentFramework
             {
                 try
                 {
-                    object reply = JsonSerializer.Deserialize(json, GetType(), Utils.JsonOptions);
+                    object reply = JsonSerializer.Deserialize(json, GetType(), ReplyOptions);
                     foreach (FieldInfo f in GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
                         f.SetValue(this, f.GetValue(reply));
                 }

@@ -32,7 +32,7 @@ namespace Tangent.Game
         protected T AddToActionPool<T>(T a) where T : Action
         {
             m_addedActions.Add(a);
-            AddToActionPool((Action)a);
+            base.AddToActionPool(a);
             return a;
         }
 

@@ -11,6 +11,8 @@ namespace UnityEngine
     {
         static Dictionary<string, Type> types;
         static GameObject holder;
+        static Transform viewRoot;
+        static List<System.Action> pending = new List<System.Action>();
 
         // Each line "path/below/root: Comp1 Comp2(field=value, ...)"; the root line is ": ...".
         // The root is returned active under a hidden inactive holder: no message reaches it, and Instantiate gives a live clone.
@@ -38,6 +40,9 @@ namespace UnityEngine
                 }
                 foreach (var comp in Tokens(line.Substring(colon + 1), ' ')) Add(go, comp);
             }
+            viewRoot = root.transform;
+            foreach (var a in pending) a();
+            pending.Clear();
             return root;
         }
 
@@ -66,20 +71,20 @@ namespace UnityEngine
         {
             int p = token.IndexOf('(');
             string typeName = p < 0 ? token : token.Substring(0, p);
-            Type type = Resolve(typeName);
-            if (type == null) { Debug.LogWarning("Plain view: no component type " + typeName); return; }
-            Component c = go.GetComponent(type) ?? go.AddComponent(type);
+            Type type = typeName == "GameObject" ? null : Resolve(typeName);
+            if (type == null && typeName != "GameObject") { Debug.LogWarning("Plain view: no component type " + typeName); return; }
+            object c = type == null ? go : go.GetComponent(type) ?? go.AddComponent(type);
             if (p < 0) return;
             foreach (var assign in Tokens(token.Substring(p + 1, token.LastIndexOf(')') - p - 1), ','))
             {
                 int eq = assign.IndexOf('=');
                 string member = assign.Substring(0, eq).Trim(), value = assign.Substring(eq + 1).Trim();
                 if (value.Length >= 2 && value[0] == '"' && value[value.Length - 1] == '"') value = value.Substring(1, value.Length - 2);
-                Set(c, member, value);
+                pending.Add(() => Set(c, member, value));
             }
         }
 
-        static void Set(Component c, string member, string value)
+        static void Set(object c, string member, string value)
         {
             const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             for (Type t = c.GetType(); t != null; t = t.BaseType)
@@ -95,6 +100,27 @@ namespace UnityEngine
         static object Convert(string value, Type t)
         {
             if (t.IsEnum) return Enum.Parse(t, value, true);
+            // In-game views: "@path" an object of this view ("@" the root), "a|b" an array, "x y z" a Vector3, "(f=v; g=w)" a struct.
+            if (t.IsArray)
+            {
+                var parts = Tokens(value, '|');
+                var arr = Array.CreateInstance(t.GetElementType(), parts.Count);
+                for (int i = 0; i < parts.Count; i++) arr.SetValue(Convert(parts[i], t.GetElementType()), i);
+                return arr;
+            }
+            if (value.StartsWith("@"))
+            {
+                Transform tr = value.Length == 1 ? viewRoot : viewRoot.Find(value.Substring(1));
+                return t == typeof(GameObject) ? (object)tr.gameObject : tr.GetComponent(t);
+            }
+            if (t == typeof(Vector3)) { var v = value.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray(); return new Vector3(v[0], v[1], v[2]); }
+            if (value.StartsWith("("))
+            {
+                object o = Activator.CreateInstance(t);
+                foreach (var assign in Tokens(value.Substring(1, value.Length - 2), ';'))
+                    Set(o, assign.Substring(0, assign.IndexOf('=')).Trim(), assign.Substring(assign.IndexOf('=') + 1).Trim());
+                return o;
+            }
             return System.Convert.ChangeType(value, t, CultureInfo.InvariantCulture);
         }
 
