@@ -22,11 +22,14 @@ public static class Program
                 Console.WriteLine("no component named " + args[scene + 1]);
                 return 2;
             }
-            new GameObject(type.Name).AddComponent(type);
+            if (System.IO.File.Exists(Application.streamingAssetsPath + "/Scenes/" + type.Name + ".txt"))
+                BuildScene(type.Name);
+            else
+                new GameObject(type.Name).AddComponent(type);
         }
         else
         {
-            BuildFirstScene();
+            BuildScene("OutGameScene");
         }
 
         string line;
@@ -52,11 +55,11 @@ public static class Program
         return 0;
     }
 
-    /// <summary>The first scene ("OutGameScene"): its objects come from the plain view of that name.</summary>
-    static void BuildFirstScene()
+    /// <summary>A scene (the first is "OutGameScene"): its objects come from the plain view of that name.</summary>
+    static void BuildScene(string name)
     {
         AssetBundle sceneBundle = AssetBundle.LoadFromFile(Application.streamingAssetsPath + "/Scenes");
-        GameObject holder = UnityEngine.Object.Instantiate(sceneBundle.LoadAsset<GameObject>("OutGameScene"));
+        GameObject holder = UnityEngine.Object.Instantiate(sceneBundle.LoadAsset<GameObject>(name));
         foreach (Transform root in holder.transform.Cast<Transform>().ToList())
             root.SetParent(null, false);
         UnityEngine.Object.Destroy(holder);

@@ -597,6 +597,7 @@ public class ATBattleManager : BattleManager
 
     protected override void OnBattleStart()
     {
+        Init();
         m_gameMode = MODE.NORMAL;
 
         int characterId = ingameManager.GetMainCharacterID();

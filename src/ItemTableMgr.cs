@@ -11,7 +11,7 @@ public class ItemTableMgr : MonoSingleton<ItemTableMgr>, ILoadData
 {
     public enum ItemInfo_ItemType
     {
-        None = 0,
+        None = -1,
         Coin,
         Cash,
         Stamina,

@@ -1342,6 +1342,11 @@ public class Local_PlayerDataStream : AbstractPlayerDataStream
 				{
 					foreach( QuestRewardInfo item in value.ListQuestReward )
 					{
+						if (item.IsGacha == 1)
+						{
+							PlayerData.instance.AddGachaMail(new PlayerData.UserMail(new List<ProductItem> { new ProductItem(item.ItemId, item.Number, 0) }, string.Empty));
+							continue;
+						}
 						ItemIncreaseWhileDataStream(0, item.ItemId, item.Number);
 
 						ItemInfo info = ItemTableMgr.instance.GetItemData(item.ItemId);
@@ -1356,6 +1361,7 @@ public class Local_PlayerDataStream : AbstractPlayerDataStream
 		SaveLocalData_Ref<List<PlayerData.UserQuest>>(LocalDataSteamType.Offline_WeeklyQuestList, PlayerData.instance.GetUserWeeklyQuestList());
 		SaveLocalData_Ref<List<PlayerData.UserQuest>>(LocalDataSteamType.Offline_NormalQuestList, PlayerData.instance.GetUserNormalQuestList());
 		SaveLocalData_Ref<List<PlayerData.UserQuest>>(LocalDataSteamType.Offline_TutorialQuestList, PlayerData.instance.GetUserTutorialQuestList());
+		SaveLocalData_Ref<List<PlayerData.UserMail>>(LocalDataSteamType.Offline_GachaMailList, PlayerData.instance.GetGachaMailList());
 
 		SaveCommonData(resultFunc);
 	}
@@ -1370,9 +1376,18 @@ public class Local_PlayerDataStream : AbstractPlayerDataStream
             return;
         }
 
+        if (PlayerData.instance.GetGachaMailList().Contains(mailinfo))
+        {
+            StringBuilder[] drawn = ConvertStringListToGachaItemInfo(GachaComplete(new List<int> { mailinfo.ItemId }));
+            PlayerData.instance.RemoveMail(mailinfo);
+            SaveLocalData_Ref<List<PlayerData.UserMail>>(LocalDataSteamType.Offline_GachaMailList, PlayerData.instance.GetGachaMailList());
+            SaveCommonData(resultFunc, new MailList { getitemlist = new ExtractGetItemInfo { ItemId = drawn[1].ToString(), Count = drawn[2].ToString() } });
+            return;
+        }
+
         for (int i=0; i < mailinfo.giftList.Count; ++i )
         {
-            ItemIncreaseWhileDataStream(0, mailinfo.giftList[i].ItemId, mailinfo.giftList[i].Number);
+            ItemIncreaseWhileDataStream(0, mailinfo.giftList[i].ItemId, mailinfo.giftList[i].Number, true);
         }
 
         PlayerData.instance.RemoveMail(mailinfo);
@@ -1387,7 +1402,7 @@ public class Local_PlayerDataStream : AbstractPlayerDataStream
 
         foreach (PlayerData.UserMail info in list)
         {
-            ItemIncreaseWhileDataStream(0, info.ItemId, info.Amount);
+            ItemIncreaseWhileDataStream(0, info.ItemId, info.Amount, true);
             PlayerData.instance.RemoveMail(info);
         }
 
@@ -2031,6 +2046,7 @@ public class Local_PlayerDataStream : AbstractPlayerDataStream
 				{
 					LocalAttendanceInfo newinfo = new LocalAttendanceInfo(DateTime.Now, info[0].AttendanceId, 1);
 					list.Add(newinfo);
+					SendAttendanceMail(newinfo);
 				}
 			}
 		}
@@ -2051,6 +2067,8 @@ public class Local_PlayerDataStream : AbstractPlayerDataStream
 				if (time_span.Days > 0)
 				{
 					list[i].AttendanceRewardCount += 1;
+					list[i].AttendanceDate = DateTime.Now;
+					SendAttendanceMail(list[i]);
 				}
 			}
 		}
@@ -2117,6 +2135,20 @@ public class Local_PlayerDataStream : AbstractPlayerDataStream
 
 		return list;
 	}
+
+    void SendAttendanceMail(LocalAttendanceInfo attendance)
+    {
+        AttendanceRewardInfo reward = AttendanceRewardTableMgr.instance.GetAttendanceRewardInfo(1, attendance.AttendanceRewardCount, attendance.AttendanceId);
+        if (reward == null)
+            return;
+        PlayerData.UserMail mail = new PlayerData.UserMail(new List<ProductItem> { new ProductItem(reward.ItemId, reward.Value, 0) }, string.Empty);
+        if (reward.IsGacha)
+            PlayerData.instance.AddGachaMail(mail);
+        else
+            PlayerData.instance.AddMail(mail);
+        SaveLocalData_Ref<List<PlayerData.UserMail>>(LocalDataSteamType.Offline_MailList, PlayerData.instance.GetMailList());
+        SaveLocalData_Ref<List<PlayerData.UserMail>>(LocalDataSteamType.Offline_GachaMailList, PlayerData.instance.GetGachaMailList());
+    }
 
     void SendMail(List<ProductItem> items)
     {

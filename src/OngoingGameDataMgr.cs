@@ -613,6 +613,7 @@ public class OngoingGameDataMgr : MonoSingleton<OngoingGameDataMgr>, IListener
 
                 Instantiate(MonoSingleton<ObjectMgr>.instance.GetObject("InGameRoot"));
                 Instantiate(MonoSingleton<ObjectMgr>.instance.GetObject("PlatformPoolManager"));
+                yield return null;
             }
             else
                 InGameRootController.SetActiveRoot(true);

@@ -217,9 +217,9 @@ public class StageQuest : Stage, IListener
                         RefreshScrollItem();
                     }
                 }
-                ApplyDynamicScrollItem(PlayerData.QuestType.Daily);
-                ApplyDynamicScrollItem(PlayerData.QuestType.Weekly);
-                ApplyDynamicScrollItem(PlayerData.QuestType.Normal);
+                if (GameDefine.DynamicScrollOn) ApplyDynamicScrollItem(PlayerData.QuestType.Daily);
+                if (GameDefine.DynamicScrollOn) ApplyDynamicScrollItem(PlayerData.QuestType.Weekly);
+                if (GameDefine.DynamicScrollOn) ApplyDynamicScrollItem(PlayerData.QuestType.Normal);
                 SetAlarm();
                 CheckLock();
                 BuildUI.Instance.SetCanvasSortOder(this.gameObject.name, false);

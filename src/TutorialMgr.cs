@@ -305,7 +305,7 @@ public class TutorialMgr : MonoSingleton<TutorialMgr>, IListener
 			_checkNewTutorialCallback();
 		}
 
-		MonoSingleton<StageMgr>.instance.CloseAllPopup(true);
+		MonoSingleton<StageMgr>.instance.CloseAllPopup(false);
 
 		MonoSingleton<ListenerManager>.instance.SendDirectEvent("TutorialEnd");
 

@@ -23,6 +23,8 @@ public class UIBuilderInit : UIBuilder, IListener
 		MonoSingleton<ListenerManager>.instance.AddListener(this, 0);
         
         NativeHelperContainer.Init();
+		BuildUI.Instance.AddCanvasElementTodicCanvas("d10_SubUIPopupCanvas", UnityEngine.GameObject.Find("d10_SubUIPopupCanvas").GetComponent<UnityEngine.Canvas>());
+		BuildUI.Instance.AddCanvasElementTodicCanvas("d11_SubUIPopupCanvas", UnityEngine.GameObject.Find("d11_SubUIPopupCanvas").GetComponent<UnityEngine.Canvas>());
 		
 		// 다음 Stage 는 Intro(인트로)를 시작한다.
 		MonoSingleton<StageMgr>.instance.SetCurStage("StageCI");

@@ -481,6 +481,7 @@ namespace RennoTro
             isLoadPrefabListEdit = true;
 
             string path = Directory.GetCurrentDirectory() + "/Assets/_Resources/";
+            if (!Directory.Exists(path)) return;
             string[] prefabPathNames = Directory.GetFiles(path, "*.prefab", SearchOption.AllDirectories);
 		
             DicEditorPrefab.Clear();

@@ -1,7 +1,7 @@
 // A plain stand-in for the game's server on 127.0.0.1:<port> (the one argument): each request to /<path> gets the stored
 // reply replies/<path>.json, the same every time (nothing is kept between requests); /patch/GameBaseData.xml is the
 // patch-version file replies/patch/GameBaseData.xml and /patch/<name> the folder StreamingAssets/<name> as the zip a
-// plain bundle's WWW.bytes gives. Anything else is 404.
+// plain bundle's WWW.bytes gives; /docs/<gid> is the table StreamingAssets/datatable/<gid>.txt. Anything else is 404.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -25,7 +25,8 @@ while (true)
     byte[] body = null;
     if (!path.Split('/').Any(s => s == ".." || s == ""))
     {
-        string file = Path.Combine(replies, path == "patch/GameBaseData.xml" ? path : path + ".json");
+        string file = path == "patch/GameBaseData.xml" ? Path.Combine(replies, path)
+            : path.StartsWith("docs/") ? Path.Combine(assets, "datatable", path.Substring(5) + ".txt") : Path.Combine(replies, path + ".json");
         string bundle = path.StartsWith("patch/") ? Path.Combine(assets, path.Substring(6)) : null;
         if (File.Exists(file))
             body = File.ReadAllBytes(file);

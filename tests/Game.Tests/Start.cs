@@ -14,6 +14,19 @@ namespace Game.Tests
             return dir;
         }
 
+        /// <summary>The commands that take a new player from the first start through the tutorial to the lobby.</summary>
+        public const string ToLobby = "wait 15";
+
+        /// <summary>A data folder whose player has been through the first start and reached the lobby once.</summary>
+        public static string PlayerInLobby()
+        {
+            string dir = NewDataDir();
+            string output = Run(dir, ToLobby + ";show");
+            if (!output.Contains("stage: StageLobby"))
+                throw new System.Exception("the first start did not reach the lobby:\n" + output);
+            return dir;
+        }
+
         public static string Run(string dataDir, string commands, string args = "", string serverUrl = null)
         {
             var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Game.dll") + "\" " + args)
