@@ -268,8 +268,6 @@ public class UIBuilderOutGame : UIBuilder, IListener
 		// through the sub UI camera instead of being created here.
 		Camera cam = GameObject.Find("d3_SubUICamera").GetComponent<Camera>();
 
-		BuildUI.Instance.AddCanvasElementTodicCanvas("d10_SubUIPopupCanvas", GameObject.Find("d10_SubUIPopupCanvas").GetComponent<Canvas>());
-		BuildUI.Instance.AddCanvasElementTodicCanvas("d11_SubUIPopupCanvas", GameObject.Find("d11_SubUIPopupCanvas").GetComponent<Canvas>());
 		Canvas popupCanvas1 = BuildUI.Instance.GetCanvas("d10_SubUIPopupCanvas");
 		Canvas popupCanvas2 = BuildUI.Instance.GetCanvas("d11_SubUIPopupCanvas");
 		popupCanvas1.renderMode = popupCanvas2.renderMode = RenderMode.ScreenSpaceCamera;

@@ -1,0 +1,108 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The online jobs: the README's start with GAME_SERVER_URL naming the stand-in server (stubs/GameServer) on a free loopback port.</summary>
+    public class OnlineTests
+    {
+        static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        static string Online(string commands)
+        {
+            string root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "Game.csproj")))
+                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            int port = FreePort();
+            var info = new ProcessStartInfo("dotnet", "run --project \"" + Path.Combine(root, "stubs", "GameServer") + "\" -- " + port) { RedirectStandardOutput = true };
+            using (Process server = Process.Start(info))
+            {
+                try
+                {
+                    string line;
+                    while ((line = server.StandardOutput.ReadLine()) != null && !line.Contains("listening")) { }
+                    Assert.NotNull(line);
+                    return Start.Run(Start.NewDataDir(), commands, "", "http://127.0.0.1:" + port + "/");
+                }
+                finally
+                {
+                    server.Kill(true);
+                }
+            }
+        }
+
+        const string Lobby = "wait 8;tap Close;wait 1;";
+
+        [Fact]
+        public void TheOnlineStartPatchesLogsInAndShowsThePlayerOfTheReplyInTheLobby()
+        {
+            string output = Online("wait 1;show;wait 8;show");
+            Assert.Contains("downloadFiles fileInfo = ui, version = 2", output);
+            Assert.Matches("loadingSuccess path = file://.*/Patch/ui", output);
+            Assert.Contains("stage: StageLobby", output);
+            Assert.Contains("sp_txt_playerlevel: Lv.5", output);
+            Assert.Contains("sp_txt_coin: 5,000", output);
+            Assert.DoesNotContain("I agree to the terms of service.", output);
+        }
+
+        [Fact]
+        public void TheRunLobbyShowsTheFriendAndTotalRankings()
+        {
+            string output = Online(Lobby + "tap Button_Run;wait 2;show;tap TotalTab;wait 2;show");
+            Assert.Contains("sp_txt_NickName: Stand-in Player", output);
+            Assert.Contains("sp_txt_NickName: Ice Queen", output);
+            Assert.Contains("sp_txt_Score: 990,000", output);
+        }
+
+        [Fact]
+        public void TheWeeklyRankingRewardIsClaimed()
+        {
+            string output = Online(Lobby + "tap Button_Run;wait 2;tap TotalTab;wait 2;tap sp_obj_RewardBtn;wait 1;tap Button_CollectReward;wait 1;"
+                + "tap StagePopupRankingReward/Button_CollectReward;wait 1;show");
+            Assert.Contains("sp_txt_WTRCount: 15,000", output);
+            Assert.Contains("sp_txt_text: Reward received.", output);
+        }
+
+        [Fact]
+        public void FriendsGetHeartsAndARequestIsAccepted()
+        {
+            string output = Online(Lobby + "tap Button_AddFriend;wait 2;tap Btn_FriendsTab;wait 2;tap Button_SendToAll;wait 1;show;tap sp_obj_onebuttonpopup/Button_OK;wait 1;"
+                + "tap Btn_RecommendedTab;wait 2;show;tap Button_AcceptAll;wait 1;show");
+            Assert.Contains("You sent hearts to 3 friends and got 30 hearts.", output);
+            Assert.Contains("sp_txt_NickName: Tree Trunks", output);
+            Assert.Contains("0 requests failed, 1 succeeded.", output);
+        }
+
+        [Fact]
+        public void ARareCharacterFromTheServersDrawOffersNoBragOutsideAKakaoBuild()
+        {
+            string output = Online(Lobby + "tap Button_Shop;wait 2;tap sp_btn_Buy;wait 1;tap sp_obj_twobuttonpopup/Button_OK;wait 3;show;tap Button_CharConfirm;wait 2;show");
+            Assert.Contains("popups: StageShop, StageGachaAndUnLockResult", output);
+            Assert.Contains("sp_txt_CharName: Bubblegum", output);
+            Assert.Matches("popups: StageShop\r?\n", output);
+            Assert.DoesNotContain("Boast", output);
+        }
+
+        [Fact]
+        public void AServerThatDoesNotAnswerGetsTheRetryOrQuitPopup()
+        {
+            string output = Start.Run(Start.NewDataDir(), "wait 5;tap sp_obj_twobuttonpopup/Button_OK;wait 2;show;tap sp_obj_twobuttonpopup/Button_Cancel;wait 1;show",
+                "", "http://127.0.0.1:" + FreePort() + "/");
+            Assert.Equal(2, Regex.Matches(output, "connect/init : Connection refused").Count);
+            Assert.Contains("sp_txt_text: The connection to the server failed. Retry?", output);
+            Assert.Single(Regex.Matches(output, "> show"));
+        }
+    }
+}
