@@ -645,15 +645,16 @@ public class Local_PlayerDataStream : AbstractPlayerDataStream
 		ItemInfo iteminfo = ItemTableMgr.instance.GetItemData(characterid);
 
 		WhatNeedToEnhanceInfo skillenhenceinfo = iteminfo.ListWhatNeedToEnhance.Find(item => item.EnhanceLevel == skill.EnhanceLevel + 1);
+		WhatNeedToSkillEnhanceInfo need = MonoSingleton<WhatNeedToSkillEnhanceTableMgr>.instance.GetSkillLevelUpInfo(skillAbilityid, skill.EnhanceLevel + 1);
 
 		if( priceType == 0 )
 		{
-			bool checkexist = CheckItemExistWhileDataStream(resultFunc, 0, ITEMINFO_DB.IID_COIN, skillenhenceinfo.CoinPrices);
+			bool checkexist = CheckItemExistWhileDataStream(resultFunc, 0, need.ResourceItemId, MonoSingleton<WhatNeedToSkillEnhanceTableMgr>.instance.GetResourceItemNumber_EventFactor(need));
 			
 			if (checkexist == false)
 				return;
 
-			ItemDecreaseWhileDataStream(0, ITEMINFO_DB.IID_COIN, skillenhenceinfo.CoinPrices);
+			ItemDecreaseWhileDataStream(0, need.ResourceItemId, MonoSingleton<WhatNeedToSkillEnhanceTableMgr>.instance.GetResourceItemNumber_EventFactor(need));
 		}
 		else
 		{
@@ -855,7 +856,7 @@ public class Local_PlayerDataStream : AbstractPlayerDataStream
 
 	public override void UseCoupon(string couponcode, OnResult resultFunc)
 	{
-		resultFunc(null, true);
+		resultFunc(new CustomNetwork.CouponReward { rewarditemlist = new CustomNetwork.MaterialInfo[0] }, true);
 	}
 	
 	public override void GetConsumableItemList(OnResult resultFunc)
@@ -1320,7 +1321,7 @@ public class Local_PlayerDataStream : AbstractPlayerDataStream
 
 		SaveLocalData_Ref<List<PlayerData.UserQuest>>(LocalDataSteamType.Offline_DailyQuestList, PlayerData.instance.GetUserDailyQuestList());
 		SaveLocalData_Ref<List<PlayerData.UserQuest>>(LocalDataSteamType.Offline_WeeklyQuestList, PlayerData.instance.GetUserWeeklyQuestList());
-		SaveLocalData_Ref<List<PlayerData.UserQuest>>(LocalDataSteamType.Offline_NormalQuestList, PlayerData.instance.GetUserNormalQuestList());
+		SaveLocalData_Ref<List<PlayerData.UserQuest>>(LocalDataSteamType.Offline_NormalQuestList, PlayerData.instance.GetUserNormalQuestList().Concat(PlayerData.instance.GetUserQuestListByType(PlayerData.QuestType.Guide)).ToList());
 		SaveLocalData_Ref<List<PlayerData.UserQuest>>(LocalDataSteamType.Offline_TutorialQuestList, PlayerData.instance.GetUserTutorialQuestList());
 
 		SaveCommonData(resultFunc);
@@ -1359,7 +1360,7 @@ public class Local_PlayerDataStream : AbstractPlayerDataStream
 
 		SaveLocalData_Ref<List<PlayerData.UserQuest>>(LocalDataSteamType.Offline_DailyQuestList, PlayerData.instance.GetUserDailyQuestList());
 		SaveLocalData_Ref<List<PlayerData.UserQuest>>(LocalDataSteamType.Offline_WeeklyQuestList, PlayerData.instance.GetUserWeeklyQuestList());
-		SaveLocalData_Ref<List<PlayerData.UserQuest>>(LocalDataSteamType.Offline_NormalQuestList, PlayerData.instance.GetUserNormalQuestList());
+		SaveLocalData_Ref<List<PlayerData.UserQuest>>(LocalDataSteamType.Offline_NormalQuestList, PlayerData.instance.GetUserNormalQuestList().Concat(PlayerData.instance.GetUserQuestListByType(PlayerData.QuestType.Guide)).ToList());
 		SaveLocalData_Ref<List<PlayerData.UserQuest>>(LocalDataSteamType.Offline_TutorialQuestList, PlayerData.instance.GetUserTutorialQuestList());
 		SaveLocalData_Ref<List<PlayerData.UserMail>>(LocalDataSteamType.Offline_GachaMailList, PlayerData.instance.GetGachaMailList());
 

@@ -163,6 +163,7 @@ public class LocalizationMgr : MonoSingleton<LocalizationMgr>, ILoadData
 
 	public void LoadData()
 	{
+		loadSelectedLanguage();
 		LoadDataMgr.instance.AddToILoadDataList ( DataGID.GameDataGID.Localization , this );
 		// Marked incomplete before the request and set to complete in its callback.
 		LoadDataMgr.instance.m_DocsLoadComplete [DataGID.GameDataGID.Localization.ToString ()] = false;

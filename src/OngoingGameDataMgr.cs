@@ -627,6 +627,7 @@ public class OngoingGameDataMgr : MonoSingleton<OngoingGameDataMgr>, IListener
             callback = null;
             ongoingGameData = new OngoingGameData();
             ongoingGameData.IsValid = true;
+            if (MonoSingleton<PlayerData>.instance.CurGamemode != PlayerData.Gamemode.AdventureRunTutorial) ongoingGameData.StartSaveTime = DateTime.Now;
             if (gamestart != null)
             {
                 ongoingGameData.PlayCode = gamestart.PlayCode;

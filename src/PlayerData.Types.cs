@@ -107,6 +107,9 @@ public partial class PlayerData
         public UserCharacterItem(int itemId) : base(ItemTableMgr.ItemInfo_ItemType.Character, itemId, 1)
         {
             EnhanceLevel = 1;
+            foreach (ItemAbilityInfo ability in ItemTableMgr.instance.GetItemAbilityData(itemId))
+                if (ability.EnhanceType == ItemTableMgr.ItemAbility_EnhanceType.SkillLevel)
+                    CharacterSkillList.Add(new UserItemSkill { AbilityId = ability.ItemAbilityId, EnhanceLevel = ability.DefaultLevel });
         }
     }
 

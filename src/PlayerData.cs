@@ -13,9 +13,12 @@ public partial class PlayerData : MonoSingleton<PlayerData>
     public int UserCode;
     public string m_NickName = string.Empty;
     public int m_NumChangeNickName;
-    public long Coin;
-    public long Cash;
-    public int Stamina;
+    long coin, cash;
+    int stamina;
+    // The lobby's top bar listens for "changeStatus" to show the new money and stamina.
+    public long Coin { get { return coin; } set { coin = value; ChangeStatus(); } }
+    public long Cash { get { return cash; } set { cash = value; ChangeStatus(); } }
+    public int Stamina { get { return stamina; } set { stamina = value; ChangeStatus(); } }
     public int Stamina2;
     public int PlayerLevel = 1;
     public int PlayerExp;
@@ -905,4 +908,10 @@ public partial class PlayerData : MonoSingleton<PlayerData>
         ActiveAnimation(false);
     }
     #endregion
+
+    void ChangeStatus()
+    {
+        if (ListenerManager.instance != null)
+            ListenerManager.instance.SendDirectEvent("changeStatus");
+    }
 }

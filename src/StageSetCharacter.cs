@@ -880,6 +880,7 @@ public class StageSetCharacter : RennoTro.Stage, IListener
 
         if (index > 0)
         {
+            while (MonoSingleton<PlayerData>.instance.m_RelayCharacterList.Count < index) MonoSingleton<PlayerData>.instance.m_RelayCharacterList.Add(null);
             MonoSingleton<PlayerData>.instance.m_RelayCharacterList[index - 1] = useritem;
 
             // After a relay slot is assigned, the main character is passed on so the lobby keeps

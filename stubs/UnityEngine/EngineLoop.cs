@@ -26,8 +26,8 @@ namespace UnityEngine
         {
             foreach (var mb in MonoBehaviour.all.ToArray())
                 if (!mb.destroyed && !mb.gameObject.building && mb.gameObject.activeInHierarchy && (!mb.awoken || mb.live != mb.enabled)) mb.Refresh();
-            foreach (var mb in MonoBehaviour.all.ToArray())
-                if (mb.live && !mb.started && !mb.destroyed) { mb.started = true; mb.Message("Start"); }
+            for (int n = 0; n < MonoBehaviour.all.Count; n++)
+                if (MonoBehaviour.all[n] is var mb && mb.live && !mb.started && !mb.destroyed) { mb.started = true; mb.Message("Start"); }
             Each("Update");
             foreach (var c in coroutines.ToArray())
                 if (!c.done && c.Ready) c.Step();

@@ -21,6 +21,8 @@ namespace UnityEngine.UI
                 string n = value ?? "";
                 if (n == t) return;
                 t = n;
+                Text shown = GetComponentInChildren<Text>();
+                if (shown != null) shown.text = t;
                 onValueChanged.Invoke(t);
             }
         }
