@@ -72,13 +72,25 @@ public static class Program
         return typeof(Program).Assembly.GetTypes().FirstOrDefault(t => t.FullName == name || t.Name == name);
     }
 
-    /// <summary>The active object named NAME (or ending in the path NAME) that a touch would hit first: the last one drawn.</summary>
+    /// <summary>The active object named NAME (or ending in the path NAME) that a touch would hit: on the topmost canvas, the last
+    /// one drawn, or with NAME#N the N-th of them in hierarchy order (rows of a list share a name).</summary>
     static GameObject FindActive(string name)
     {
-        return UnityEngine.Object.FindObjectsOfType<Transform>()
+        int hash = name.LastIndexOf('#'), nth = 0;
+        if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth))
+            name = name.Substring(0, hash);
+        var found = UnityEngine.Object.FindObjectsOfType<Transform>()
             .Where(t => t.gameObject.activeInHierarchy && (t.name == name || Path(t).EndsWith("/" + name)))
-            .OrderBy(t => t.GetComponentInParent<Canvas>() is Canvas c && c ? c.sortingOrder : 0)
-            .Select(t => t.gameObject).LastOrDefault();
+            .GroupBy(t => t.GetComponentInParent<Canvas>() is Canvas c && c ? c.sortingOrder : 0)
+            .OrderBy(g => g.Key).Select(g => g.OrderBy(Order, StringComparer.Ordinal).ToList()).LastOrDefault();
+        if (found == null)
+            return null;
+        return (nth > 0 ? found.ElementAtOrDefault(nth - 1) : found.Last())?.gameObject;
+    }
+
+    static string Order(Transform t)
+    {
+        return t.parent == null ? "" : Order(t.parent) + t.parent.Cast<Transform>().ToList().IndexOf(t).ToString("D5");
     }
 
     static string Path(Transform t)

@@ -229,6 +229,10 @@ public class StageGuideQuest : Stage, IListener
                         }, false);
                     }
                 }
+                else if (NowQuestInfo.LinkedPopup_LobbyIcon == "StageCharacterLevelUp" || NowQuestInfo.LinkedPopup_LobbyIcon == "StageCharacterEvolution")
+                {
+                    StageMgr.instance.OpenPopup("StageSetCharacter", null, (str) => { }, false);
+                }
                 else
                 {
                     MonoSingleton<UserBehaviorMgr>.instance.OnOutGameUserBehavior(

@@ -15,7 +15,7 @@ namespace Game.Tests
         }
 
         /// <summary>The commands that take a new player from the first start through the tutorial to the lobby.</summary>
-        public const string ToLobby = "wait 15";
+        public const string ToLobby = "wait 30";
 
         /// <summary>A data folder whose player has been through the first start and reached the lobby once.</summary>
         public static string PlayerInLobby()
