@@ -39,14 +39,18 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheQuestScreenListsProgressAndRefusesAnUnfinishedClaim()
+        public void TheQuestScreenListsProgressRefusesAnUnfinishedClaimAndGivesAFinishedOne()
         {
-            string output = Start.Run(Start.PlayerInLobby(), "wait 6;tap Button_Quest;wait 1;show;tap sp_btn_Reward;wait 1;show;tap Btn_WeeklyTab;wait 1;show;tap Btn_EpisodeTab;wait 1;show");
+            string dir = Start.PlayerInLobby();
+            string output = Start.Run(dir, "wait 6;tap Button_Quest;wait 1;show;tap sp_btn_Reward;wait 1;show;tap Btn_WeeklyTab;wait 1;show;tap Btn_EpisodeTab;wait 1;show");
             Assert.Matches(@"Collect 300 coins in runs today.\r?\nsp_txt_Progress: \d+/300", output);
             Assert.DoesNotContain("StageQuestGetReward", output);
             Assert.DoesNotContain("Exception", output);
             Assert.Matches(@"Jump 100 times this week.\r?\nsp_txt_Progress: \d+/100", output);
             Assert.Matches(@"Clear the Candy Kingdom.\r?\nsp_txt_Progress: \d/1", output);
+            // The finished attendance quest is the first row: claiming it gives its reward.
+            string claim = Start.Run(dir, "wait 6;tap Button_Quest;wait 1;tap sp_btn_Reward#1;wait 2;show");
+            Assert.Contains("popups: StageQuestGetReward", claim);
         }
 
         [Fact]

@@ -43,18 +43,22 @@ namespace Game.Tests
             }
         }
 
-        const string Lobby = "wait 8;tap Close;wait 1;";
+        const string Lobby = "wait 8;tap Button_Close;wait 1;tap Close;wait 1;";
 
         [Fact]
         public void TheOnlineStartPatchesLogsInAndShowsThePlayerOfTheReplyInTheLobby()
         {
-            string output = Online("wait 1;show;wait 8;show");
+            string output = Online("wait 1;show;wait 8;show;tap Btn_Buy;wait 2;show;tap Button_OK;wait 1;tap Button_Close;wait 1;show");
             Assert.Contains("downloadFiles fileInfo = ui, version = 2", output);
             Assert.Matches("loadingSuccess path = file://.*/Patch/ui", output);
             Assert.Contains("stage: StageLobby", output);
             Assert.Contains("sp_txt_playerlevel: Lv.5", output);
             Assert.Contains("sp_txt_coin: 5,000", output);
             Assert.DoesNotContain("I agree to the terms of service.", output);
+            // The lobby's queue offers the limited event package; the stand-in store answers unpaid.
+            Assert.Contains("popups: StageBM", output);
+            Assert.Contains("The payment could not be completed.", output);
+            Assert.Contains("popups: StageAttendance", output);
         }
 
         [Fact]
@@ -62,7 +66,7 @@ namespace Game.Tests
         {
             string output = Online(Lobby + "tap Button_Run;wait 2;show;tap TotalTab;wait 2;show");
             Assert.Contains("sp_txt_NickName: Stand-in Player", output);
-            Assert.Contains("sp_txt_NickName: Ice Queen", output);
+            Assert.Contains("sp_txt_NickName: Frost", output);
             Assert.Contains("sp_txt_Score: 990,000", output);
         }
 
@@ -81,7 +85,7 @@ namespace Game.Tests
             string output = Online(Lobby + "tap Button_AddFriend;wait 2;tap Btn_FriendsTab;wait 2;tap Button_SendToAll;wait 1;show;tap sp_obj_onebuttonpopup/Button_OK;wait 1;"
                 + "tap Btn_RecommendedTab;wait 2;show;tap Button_AcceptAll;wait 1;show");
             Assert.Contains("You sent hearts to 3 friends and got 30 hearts.", output);
-            Assert.Contains("sp_txt_NickName: Tree Trunks", output);
+            Assert.Contains("sp_txt_NickName: Oakley", output);
             Assert.Contains("0 requests failed, 1 succeeded.", output);
         }
 
