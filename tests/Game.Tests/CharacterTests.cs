@@ -1,0 +1,91 @@
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Jobs 6 to 10: the player's characters, from the lobby of a player who has been through the first start.</summary>
+    public class CharacterTests
+    {
+        // Bubblegum is the third character of StageSetCharacter's list, bought for 80 of the 100 diamonds.
+        const string BuyBubblegum = "wait 4;tap Button_Character;wait 2;tap sp_img_CharIcon#3;wait 1;tap sp_obj_BuyNowBtn;wait 1;tap sp_obj_twobuttonpopup/Button_OK;wait 2";
+
+        // The guide quests "Visit the shop" and "Gear up" claimed; the next one, "Potion power", moves to StageCharacterLevelUp.
+        const string ToPotionGuide = "wait 6;tap sp_img_GuideIcon;wait 1;tap sp_obj_MovedBtn;wait 2;tap Button_Close;wait 1;tap sp_img_GuideIcon;wait 1;tap sp_obj_RewardBtn;wait 2;tap Button_Transparent;wait 1;"
+            + "tap sp_obj_MovedBtn;wait 2;tap sp_obj_ActiveInven#1;wait 1;tap sp_btn_Eqip;tap sp_obj_SelectArrow1;wait 1;tap sp_btn_Close;wait 1;tap sp_img_GuideIcon;wait 1;tap sp_obj_RewardBtn;wait 2;tap Button_Transparent;wait 1";
+
+        [Fact]
+        public void BuyingACharacterSpendsItsPriceAndAddsItToTheList()
+        {
+            string dir = Start.PlayerInLobby();
+            string output = Start.Run(dir, BuyBubblegum + ";show");
+            Assert.Contains("popups: StageSetCharacter, StageGachaAndUnLockResult", output);
+            Assert.Contains("sp_txt_CharName: Bubblegum", output);
+            string again = Start.Run(dir, "wait 4;tap Button_1ndPlus;wait 1;show");
+            Assert.Contains("sp_txt_cash: 20", again);
+            Assert.DoesNotContain("A relay team needs two characters", again);
+        }
+
+        [Fact]
+        public void TooFewDiamondsShowTheRefusalAndBuyNothing()
+        {
+            string dir = Start.PlayerInLobby();
+            Start.Run(dir, "wait 4;tap Button_CoinPlus;wait 2;tap sp_btn_Buy;wait 1;tap sp_obj_twobuttonpopup/Button_OK;wait 1");
+            string output = Start.Run(dir, "wait 4;tap Button_Character;wait 2;tap sp_img_CharIcon#3;wait 1;tap sp_obj_BuyNowBtn;wait 1;show;"
+                + "tap sp_obj_twobuttonpopup/Button_Cancel;wait 1;tap Button_Close;wait 1;tap Button_1ndPlus;wait 1;show");
+            Assert.Contains("sp_txt_text: Not enough Diamond. Go to the shop?", output);
+            Assert.Contains("A relay team needs two characters", output);
+            Assert.DoesNotContain("StageGachaAndUnLockResult", output);
+            Assert.Contains("sp_txt_cash: 55", output);
+        }
+
+        [Fact]
+        public void TheRelayTeamAndTheMainRunnerAreKept()
+        {
+            string dir = Start.PlayerInLobby();
+            string output = Start.Run(dir, BuyBubblegum + ";tap Button_CharConfirm;wait 1;tap sp_obj_SeletBtnSecond;wait 1;show;tap Button_1st;wait 1");
+            Assert.Contains("sp_txt_PurchaseTitle: Set as the second runner.", output);
+            Assert.Contains("sp_txt_SelectedText: Morning\nsp_txt_Level: \nsp_txt_SelectedText: \nsp_txt_Level: \nsp_txt_SelectedText: Afternoon", output);
+            string again = Start.Run(dir, "wait 4;tap Button_Character;wait 2;show");
+            Assert.Contains("sp_txt_charname: Bubblegum", again);
+            Assert.Contains("sp_txt_RunNumber: Morning", again);
+        }
+
+        [Fact]
+        public void ASkillLevelUpSpendsPiecesAndRaisesTheNextCost()
+        {
+            string dir = Start.PlayerInLobby();
+            string output = Start.Run(dir, "wait 4;tap Button_Character;wait 2;tap sp_obj_CharPieceBuy;wait 2;show");
+            Assert.Contains("Character SkillLevelUp", output);
+            string again = Start.Run(dir, "wait 4;tap Button_Character;wait 2;show");
+            Assert.Contains("sp_txt_CharPieceText: 6\nsp_txt_PiecePrice: / 6", again);
+        }
+
+        [Fact]
+        public void PotionsRaiseTheLevelThenTheLimitBreaksAndASkillUnlocks()
+        {
+            string dir = Start.PlayerInLobby();
+            string output = Start.Run(dir, ToPotionGuide + ";tap sp_obj_MovedBtn;wait 2;tap sp_img_ItemIcon04;wait 1;tap sp_img_ItemIcon04;wait 1;show;"
+                + "tap sp_btn_LevelupBtn;wait 2;tap sp_btn_break;wait 3;show");
+            Assert.Contains("popups: StageSetCharacter, StageCharacterLevelUp\n", output);
+            Assert.Contains("sp_txt_charlevel: 2\nsp_txt_charexptxt: 50 / 300", output);
+            Assert.Contains("sp_txt_ItemCount04: 5", output);
+            Assert.Contains("popups: StageSetCharacter, StageCharacterBreakLimit, StagePopupUnlockSkill", output);
+            Assert.Contains("sp_txt_UnLock: New skill unlocked: Magnet Jump", output);
+            string again = Start.Run(dir, "wait 6;tap Button_Character;wait 2;show");
+            Assert.Contains("sp_txt_coin: 3,500", again);
+            Assert.Contains("sp_txt_CharPieceText: 0", again);
+        }
+
+        [Fact]
+        public void EvolvingACharacterShowsItsResultAndIsKept()
+        {
+            string dir = Start.PlayerInLobby();
+            string output = Start.Run(dir, ToPotionGuide + ";tap sp_obj_MovedBtn;wait 2;tap sp_img_ItemIcon04;wait 1;tap Button_Close;wait 1;tap Button_Close;wait 1;"
+                + "tap sp_img_GuideIcon;wait 1;tap sp_obj_RewardBtn;wait 2;tap Button_Transparent;wait 1;tap sp_obj_MovedBtn;wait 2;tap sp_btn_Special;wait 1;tap sp_obj_twobuttonpopup/Button_OK;wait 2;show");
+            Assert.Contains("popups: StageSetCharacter, StageCharacterEvolution, StageCharacterEvolutionResult", output);
+            Assert.Contains("sp_txt_SkillName: Magnet Jump", output);
+            string again = Start.Run(dir, "wait 6;tap sp_img_GuideIcon;wait 1;tap sp_obj_RewardBtn;wait 2;show");
+            Assert.Contains("sp_txt_coin: 500\n", again);
+            Assert.Contains("sp_txt_cash: 110", again);
+        }
+    }
+}
