@@ -1,0 +1,101 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using RennoTro;
+using Tangent.Game;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Jobs 13, 15 and 24 from the start: a new player's tutorial run, then a run from the lobby that ends by HP drain.</summary>
+    public class RunTests
+    {
+        const string ToRun = "wait 4;tap Button_Run;wait 2;tap Button_AdventureRun;wait 12;show";
+
+        [Fact]
+        public void ANewPlayerRunsTheTutorialOnceThenReachesTheLobby()
+        {
+            string dir = Start.NewDataDir();
+            string first = Start.Run(dir, Start.ToLobby + ";show");
+            Assert.Contains("StageInGame is actvied", first);
+            Assert.Contains("stage: StageLobby", first);
+            string second = Start.Run(dir, "wait 4;show");
+            Assert.DoesNotContain("StageInGame", second);
+            Assert.Contains("stage: StageLobby", second);
+        }
+
+        [Fact]
+        public void ARunStartsTakesKeysPausesResumesAndEndsWhenTheRunnerDies()
+        {
+            string output = Start.Run(Start.PlayerInLobby(), ToRun + ";key LeftArrow;key UpArrow;tap Button_Pause;show;tap Button_Resume;wait 60;show");
+            Assert.Contains("ItemId : 3, Number : 1  / Stamina", output);
+            Assert.Contains("stage: StageInGame", output);
+            Assert.Contains("stage: StageInGamePause", output);
+            Assert.Contains("StageInGameTimeCount is actvied", output);
+            Assert.EndsWith("stage: StageResult", output.Substring(0, output.LastIndexOf("\npopups:")));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void TheResultShowsScoreCoinsAndExpOkSendsThemElseTheNextStartResendsThem()
+        {
+            string dir = Start.PlayerInLobby();
+            string output = Start.Run(dir, ToRun + ";wait 40;show;tap Button_OK;wait 3;show");
+            Assert.Matches("sp_txt_ScoreDigit: [1-9]", output);
+            Assert.Matches("sp_txt_XPcount: [1-9]", output);
+            int coins = int.Parse(Regex.Match(output, "sp_txt_Coincount: ([0-9]+)").Groups[1].Value);
+            Assert.True(coins > 0);
+            Assert.Contains("ItemId : 200001, Number : " + coins, output);
+            Assert.EndsWith("sp_txt_coin: " + (5000 + coins).ToString("N0"), output.Substring(0, output.LastIndexOf("\nsp_txt_stamina")));
+            Start.Run(dir, ToRun + ";wait 40");
+            string next = Start.Run(dir, "wait 4;show;tap Button_OK;wait 3;show");
+            Assert.Contains("StageResult popup is opened", next);
+            Assert.EndsWith("stage: StageLobby", next.Substring(0, next.LastIndexOf("\npopups:")));
+            Assert.DoesNotContain("StageResult popup", Start.Run(dir, "wait 4"));
+        }
+    }
+
+    /// <summary>Job 14: the patterns put portals in random lanes, so a plain run seldom meets one. TomRunnerController.CheckItems
+    /// hands a touched portal to TomInGameManager.OnEnteringPortal; the test hands it one there, out of the runner's way.</summary>
+    [Collection("engine")]
+    public class RunWaveTests
+    {
+        [Fact]
+        public void PortalsStartTheBattleChaseAndRushWaves()
+        {
+            InProcess.Fresh();
+            UIBuilderMgr.DicUIBuilders.Clear();
+            GameObject holder = Object.Instantiate(AssetBundle.LoadFromFile(Application.streamingAssetsPath + "/Scenes").LoadAsset<GameObject>("OutGameScene"));
+            foreach (Transform root in holder.transform.Cast<Transform>().ToList())
+                root.SetParent(null, false);
+            Object.Destroy(holder);
+            EngineLoop.Run(30);
+            EventSystem.SimulateTap(GameObject.Find("Button_Run"));
+            EngineLoop.Run(2);
+            EventSystem.SimulateTap(GameObject.Find("Button_AdventureRun"));
+            EngineLoop.Run(12);
+            var game = (TomInGameManager)TomRunner.InGameManager.Instance;
+            var battle = (ATBattleManager)BattleManager.Instance;
+            Assert.Equal(ATBattleManager.MODE.NORMAL, battle.GetMode());
+            game.OnEnteringPortal((TomInGameObject)game.AddItem(battle.GetMain().GetPosition() - Vector3.forward * 50, 200041));
+            EngineLoop.Run(3);
+            Assert.Equal(ATBattleManager.MODE.CHASE, battle.GetMode());
+            Assert.IsType<ATIceKing>(Assert.Single(battle.GetHostileObjects(battle.GetMain())));
+            game.OnExitingFromPortal(null);
+            EngineLoop.Run(3);
+            game.OnEnteringPortal((TomInGameObject)game.AddItem(battle.GetMain().GetPosition() - Vector3.forward * 50, 200045));
+            EngineLoop.Run(3);
+            Assert.Equal(ATBattleManager.MODE.RUSH, battle.GetMode());
+            game.OnExitingFromPortal(null);
+            EngineLoop.Run(3);
+            game.OnEnteringPortal((TomInGameObject)game.AddItem(battle.GetMain().GetPosition() - Vector3.forward * 50, 200043));
+            EngineLoop.Run(3);
+            Assert.Equal(ATBattleManager.MODE.BATTLE, battle.GetMode());
+            Assert.NotEmpty(battle.GetHostileObjects(battle.GetMain()));
+            EngineLoop.Run(20);
+            Assert.Equal(ATBattleManager.MODE.NORMAL, battle.GetMode());
+            Assert.False(battle.GetMain().IsDead());
+        }
+    }
+}
