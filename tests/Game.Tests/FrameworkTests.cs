@@ -36,7 +36,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ListEnumAndJsonCellsOfTheTablesReachTheirRows()
+        public void TheTablesLoadedByLoadDataMgrMatchTheirFilesWithListEnumAndJsonCells()
         {
             InProcess.Fresh();
             InProcess.Offline();
@@ -48,6 +48,10 @@ namespace Game.Tests
             QuestInfo info = QuestTableMgr.instance.GetQuestInfo(int.Parse(quest[0]));
             Assert.Equal(quest[2], info.Type.ToString());
             Assert.NotEmpty(info.ListOpenLimit);
+            string[] item = Rows(((long)DataGID.GameDataGID.Item).ToString()).First(r => r[1] == "Character");
+            Assert.Equal(item[3], ItemTableMgr.instance.GetItemData(int.Parse(item[0])).Name);
+            string[] config = Rows("0").First(r => r[1] == "DefaultCoin");
+            Assert.Equal(int.Parse(config[2]), ConfigTableMgr.instance.GetConfigData("DefaultCoin"));
         }
 
         [Fact]
