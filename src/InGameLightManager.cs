@@ -13,7 +13,6 @@ public class InGameLightManager : MonoBehaviour
     float m_colorStart;
     float m_colorDuration;
     float m_fogFrom = cameraFogStart, m_fogTo = cameraFogStart, m_fogStart, m_fogDuration;
-    bool m_fog;
     Light m_light;
 
     void Awake()
@@ -62,11 +61,10 @@ public class InGameLightManager : MonoBehaviour
 
     public float GetFogStart() { return Mathf.Lerp(m_fogFrom, m_fogTo, Progress(m_fogStart, m_fogDuration)); }
 
-    public void Fog(bool on) { m_fog = on; }
+    public void Fog(bool on) { }
 
     public bool Light
     {
-        get { return m_light.enabled; }
         set { m_light.enabled = value; }
     }
 

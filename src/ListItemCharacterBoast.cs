@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using RennoTro;
 
 /// <summary>
 /// One platform friend in the rare-character brag picker. Tapping selects the friend (while the

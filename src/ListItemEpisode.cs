@@ -15,7 +15,6 @@ public class ListItemEpisode : RennoTro.ListItem
     public GameObject sp_obj_Lock { get; set; }
     public GameObject sp_obj_Selected { get; set; }
     public Button sp_btn_Episode { get; set; }
-    public Button sp_btn_Reward { get; set; }
 
     EpisodeInfo m_Info;
 

@@ -18,7 +18,6 @@ public class ListItemShop : RennoTro.ListItem
     public Image sp_img_PriceIcon { get; set; }
     public GameObject sp_obj_Free { get; set; }
     public Text sp_txt_FreeTime { get; set; }
-    public Button sp_btn_Buy { get; set; }
 
     StageShop.TabState m_State = StageShop.TabState.None;
     ShopInfo m_Shop;

@@ -3,10 +3,7 @@ using UnityEngine;
 
 public class TunnelGatesControler : MonoBehaviour
 {
-    Vector3 m_placedAt;
-
     public void Init(Vector3 pos)
     {
-        m_placedAt = pos;
     }
 }

@@ -6,11 +6,8 @@ namespace RennoTro
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
     public class SPAttribute : Attribute
     {
-        public string name;
-
         public SPAttribute(string name)
         {
-            this.name = name;
         }
     }
 }

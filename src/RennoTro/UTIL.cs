@@ -1,5 +1,4 @@
 // Small helpers of the RennoTro framework: parameter tables, PlayerPrefs (plain and RC4-encrypted), editor switches.
-using System;
 using System.Collections;
 using System.IO;
 using System.Reflection;

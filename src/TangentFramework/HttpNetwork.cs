@@ -22,7 +22,6 @@ namespace TangentFramework
             internal string url;
             internal WWWForm form;
             internal Callback callback;
-            internal HttpNetwork network;
             WWW www;
 
             public WWW GetWWW()
@@ -62,7 +61,6 @@ namespace TangentFramework
             p.url = GamePath.ServerUrl + "/" + url;
             p.form = form;
             p.callback = cb;
-            p.network = this;
             p.Send();
             AddPacket(p);
         }

@@ -10,8 +10,6 @@ namespace DG.Tweening
 
     public enum LogBehaviour
     {
-        Default,
-        Verbose,
         ErrorsOnly
     }
 

@@ -1,6 +1,5 @@
 // Stands in for Google Analytics for Unity (GoogleAnalyticsV4, AppViewHitBuilder): plain stand-in that prints each
 // hit to standard output and sends nothing.
-using System.Collections.Generic;
 using UnityEngine;
 
 public class GoogleAnalyticsV4 : MonoBehaviour

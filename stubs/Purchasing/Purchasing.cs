@@ -10,27 +10,18 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
-        Subscription
+        Consumable
     }
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable,
-        ExistingPurchasePending,
-        ProductUnavailable,
-        SignatureInvalid,
         UserCancelled,
-        PaymentDeclined,
-        DuplicateTransaction,
-        Unknown
+        PaymentDeclined
     }
 
     public enum InitializationFailureReason
@@ -42,8 +33,6 @@ namespace UnityEngine.Purchasing
 
     public enum FakeStoreUIMode
     {
-        Default,
-        StandardUser,
         DeveloperUser
     }
 
@@ -89,7 +78,6 @@ namespace UnityEngine.Purchasing
     {
         public string id { get; internal set; }
         public string storeSpecificId { get; internal set; }
-        public ProductType type { get; internal set; }
     }
 
     public class ProductMetadata
@@ -176,7 +164,7 @@ namespace UnityEngine.Purchasing
             string storeId;
             if (storeIDs == null || !storeIDs.storeIds.TryGetValue(GooglePlay.Name, out storeId))
                 storeId = id;
-            products.Add(new ProductDefinition { id = id, storeSpecificId = storeId, type = type });
+            products.Add(new ProductDefinition { id = id, storeSpecificId = storeId });
             return this;
         }
     }

@@ -6,9 +6,7 @@ namespace UnityEngine.Purchasing.Security
 {
     public enum GooglePurchaseState
     {
-        Purchased,
-        Cancelled,
-        Refunded
+        Purchased
     }
 
     public interface IPurchaseReceipt

@@ -21,11 +21,8 @@ namespace TextFx
 
     public class TextFxAnimationManager
     {
-        public int playingAnimation = -1;
-
         public void PlayAnimation(float delay, int animationIndex)
         {
-            playingAnimation = animationIndex;
         }
     }
 }

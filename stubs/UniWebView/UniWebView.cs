@@ -5,23 +5,13 @@ using UnityEngine;
 
 public enum UniWebViewTransitionEdge
 {
-    None,
-    Top,
-    Left,
-    Bottom,
-    Right
+    None
 }
 
 public struct UniWebViewEdgeInsets
 {
-    public int top, left, bottom, right;
-
     public UniWebViewEdgeInsets(int aTop, int aLeft, int aBottom, int aRight)
     {
-        top = aTop;
-        left = aLeft;
-        bottom = aBottom;
-        right = aRight;
     }
 }
 
@@ -39,13 +29,9 @@ public class UniWebView : MonoBehaviour
     public event Func<UniWebView, bool> OnWebViewShouldClose;
 
     public UniWebViewEdgeInsets insets;
-    public string url;
-    public bool shown;
-    public bool toolBarShown;
 
     public void Load(string aUrl)
     {
-        url = aUrl;
         Debug.Log("UniWebView: load " + aUrl);
         if (OnLoadComplete != null)
             OnLoadComplete(this, false, "No web view on this platform");
@@ -53,25 +39,21 @@ public class UniWebView : MonoBehaviour
 
     public void Show(bool fade, UniWebViewTransitionEdge direction, float duration, Action finishAction)
     {
-        shown = true;
         if (finishAction != null)
             finishAction();
     }
 
     public void Hide(bool fade, UniWebViewTransitionEdge direction, float duration, Action finishAction)
     {
-        shown = false;
         if (finishAction != null)
             finishAction();
     }
 
     public void ShowToolBar(bool animate)
     {
-        toolBarShown = true;
     }
 
     public void HideToolBar(bool animate)
     {
-        toolBarShown = false;
     }
 }

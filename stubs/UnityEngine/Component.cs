@@ -18,14 +18,10 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public Component GetComponent(Type t) { return gameObject.GetComponent(t); }
-        public Component GetComponent(string type) { return gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type t, bool includeInactive = false) { return gameObject.GetComponentInChildren(t, includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-        public Component GetComponentInParent(Type t) { return gameObject.GetComponentInParent(t); }
-        public void SendMessage(string method, object value = null) { gameObject.SendMessage(method, value); }
         public void BroadcastMessage(string method, object value = null) { gameObject.BroadcastMessage(method, value); }
 
         internal override void DestroyNow()
@@ -109,8 +105,6 @@ namespace UnityEngine
             all.Remove(this);
         }
 
-        public static void print(object message) { Debug.Log(message); }
-
         public Coroutine StartCoroutine(IEnumerator routine) { return StartCoroutine(routine, null); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
         public Coroutine StartCoroutine(string methodName, object value)
@@ -149,6 +143,5 @@ namespace UnityEngine
         }
         public void CancelInvoke() { EngineLoop.invokes.RemoveAll(i => i.owner == this); }
         public void CancelInvoke(string methodName) { EngineLoop.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-        public bool IsInvoking(string methodName) { return EngineLoop.invokes.Exists(i => i.owner == this && i.method == methodName); }
     }
 }

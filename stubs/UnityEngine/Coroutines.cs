@@ -89,25 +89,9 @@ namespace UnityEngine
         public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone { get { return true; } }
-        public virtual float progress { get { return isDone ? 1f : 0f; } }
         public int priority;
-        public bool allowSceneActivation = true;
     }
 }

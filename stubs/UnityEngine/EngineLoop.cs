@@ -1,7 +1,5 @@
 // Stand-in for Unity's player loop (UnityEngine): working replacement, written for this headless build.
-using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -35,7 +34,6 @@ namespace UnityEngine
             get { var p = transform.parentField; return activeSelfField && !destroyed && (p == null || p.gameObject.activeInHierarchy); }
         }
         public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-        public bool CompareTag(string t) { return tag == t; }
 
         public void SetActive(bool value)
         {
@@ -83,7 +81,6 @@ namespace UnityEngine
         public Component GetComponent(Type t) { return components.FirstOrDefault(c => t.IsInstanceOfType(c) && !c.destroyed); }
         public Component GetComponent(string type) { return components.FirstOrDefault(c => !c.destroyed && (c.GetType().Name == type || c.GetType().FullName == type)); }
         public T[] GetComponents<T>() { return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
-        public Component[] GetComponents(Type t) { return components.Where(c => t.IsInstanceOfType(c) && !c.destroyed).ToArray(); }
 
         IEnumerable<GameObject> Tree(bool includeInactive, bool root = true)
         {
@@ -95,7 +92,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
         public Component GetComponentInChildren(Type t, bool includeInactive = false) { return Tree(includeInactive).Select(g => g.GetComponent(t)).FirstOrDefault(c => c != null); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return Tree(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray(); }
-        public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) { return Tree(includeInactive).SelectMany(g => g.GetComponents(t)).ToArray(); }
         public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
         public Component GetComponentInParent(Type t)
         {
@@ -120,10 +116,7 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return all.FirstOrDefault(g => !g.destroyed && g.tag == tag && g.activeInHierarchy); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
 
-        public void SendMessage(string method, object value = null) { Send(method, value); }
         public void BroadcastMessage(string method, object value = null)
         {
             foreach (var g in Tree(false)) g.Send(method, value);
@@ -133,14 +126,8 @@ namespace UnityEngine
             if (!activeInHierarchy) return;
             foreach (var mb in components.OfType<MonoBehaviour>().ToArray())
             {
-                for (Type t = mb.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-                {
-                    var m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .FirstOrDefault(x => x.Name == method && x.GetParameters().Length <= 1);
-                    if (m == null) continue;
-                    mb.Call(m, m.GetParameters().Length == 0 ? null : new[] { value });
-                    break;
-                }
+                var m = MonoBehaviour.FindMethod(mb.GetType(), method, 1) ?? MonoBehaviour.FindMethod(mb.GetType(), method);
+                if (m != null) mb.Call(m, m.GetParameters().Length == 0 ? null : new[] { value });
             }
         }
 

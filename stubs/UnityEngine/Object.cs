@@ -68,9 +68,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null, null, false); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, null, null, false); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Clone(original, parent, null, null, worldPositionStays); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, position, rotation, true); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone(original, parent, position, rotation, true); }
 
         static Object Clone(Object original, Transform parent, Vector3? pos, Quaternion? rot, bool worldStays)
         {

@@ -28,22 +28,16 @@ public static class IntegrationTest
     [AttributeUsage(AttributeTargets.Class)]
     public class DynamicTestAttribute : Attribute
     {
-        public readonly string sceneName;
-
         public DynamicTestAttribute(string sceneName)
         {
-            this.sceneName = sceneName;
         }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
     public class TimeoutAttribute : Attribute
     {
-        public readonly float timeout;
-
         public TimeoutAttribute(float seconds)
         {
-            timeout = seconds;
         }
     }
 

@@ -3,7 +3,6 @@ namespace UnityTest
 {
     public enum TestResultState
     {
-        Inconclusive,
         Success,
         Failure
     }

@@ -8,22 +8,10 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 13, 15 and 24 from the start: a new player's tutorial run, then a run from the lobby that ends by HP drain.</summary>
+    /// <summary>Jobs 13 and 15 from the start (24, the tutorial run, is StartTests'): a run from the lobby that ends by HP drain.</summary>
     public class RunTests
     {
         const string ToRun = "wait 4;tap Button_Run;wait 2;tap Button_AdventureRun;wait 12;show";
-
-        [Fact]
-        public void ANewPlayerRunsTheTutorialOnceThenReachesTheLobby()
-        {
-            string dir = Start.NewDataDir();
-            string first = Start.Run(dir, Start.ToLobby + ";show");
-            Assert.Contains("StageInGame is actvied", first);
-            Assert.Contains("stage: StageLobby", first);
-            string second = Start.Run(dir, "wait 4;show");
-            Assert.DoesNotContain("StageInGame", second);
-            Assert.Contains("stage: StageLobby", second);
-        }
 
         [Fact]
         public void ARunStartsTakesKeysPausesResumesAndEndsWhenTheRunnerDies()
@@ -53,6 +41,22 @@ namespace Game.Tests
             Assert.Contains("StageResult popup is opened", next);
             Assert.EndsWith("stage: StageLobby", next.Substring(0, next.LastIndexOf("\npopups:")));
             Assert.DoesNotContain("StageResult popup", Start.Run(dir, "wait 4"));
+        }
+
+        [Fact]
+        public void TheSwitchSpendsARingAndWhenARunnerDiesTheOtherRunsOnUntilTheResult()
+        {
+            string dir = Start.PlayerInLobby();
+            Start.Run(dir, "wait 4;tap Button_Character;wait 2;tap sp_img_CharIcon#3;wait 1;tap sp_obj_BuyNowBtn;wait 1;tap sp_obj_twobuttonpopup/Button_OK;wait 2;tap Button_CharConfirm;wait 1;tap sp_obj_SeletBtnSecond;wait 1");
+            string output = Start.Run(dir, ToRun + ";tap Image_Bg;wait 1;show;wait 25;show;tap Button_Pause;tap Button_GiveUp;wait 3;show");
+            Assert.Contains("sp_txt_RingChargeCount: 50\n", output);
+            Assert.Contains("sp_txt_RingChargeCount: 59\n", output);
+            string relayed = output.Substring(output.IndexOf("> wait 25"));
+            Assert.Contains("stage: StageInGame", relayed.Substring(0, relayed.IndexOf("> tap Button_Pause")));
+            Assert.DoesNotContain("sp_txt_RingChargeCount", relayed);
+            Assert.True(int.Parse(Regex.Match(relayed, "sp_txt_coin: ([0-9]+)").Groups[1].Value) > 50);
+            Assert.Contains("stage: StageResult", relayed);
+            Assert.DoesNotContain("Exception", output);
         }
     }
 

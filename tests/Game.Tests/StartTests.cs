@@ -5,7 +5,7 @@ namespace Game.Tests
     public class StartTests
     {
         [Fact]
-        public void ANewPlayerReachesTheLobbyAndASecondStartFindsTheSamePlayer()
+        public void ANewPlayerRunsTheTutorialThenReachesTheLobbyAndASecondStartFindsTheSamePlayerThere()
         {
             string dir = Start.NewDataDir();
             string first = Start.Run(dir, Start.ToLobby + ";show");

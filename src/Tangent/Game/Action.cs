@@ -77,7 +77,7 @@ namespace Tangent.Game
         public float GetNormalizedExecutionTime()
         {
             if (m_executionTime < 0f) return 0f;
-            if (m_executionTime <= 0f) return 1f;
+            if (!(m_executionTime > 0f)) return 1f;
             return UnityEngine.Mathf.Clamp01(m_elapsed / m_executionTime);
         }
         public void SetExecutionCompletionCallback(Callback cb) { m_completionCallback = cb; }

@@ -8,7 +8,6 @@ namespace Tangent.Game
         public class Parameter
         {
             float m_maxHP;
-            int m_level;
             float m_attack;
             float m_defense;
             float m_minCoolTime;
@@ -28,7 +27,7 @@ namespace Tangent.Game
 
             public void InitHP(float hp) { m_maxHP = hp; }
             public float GetMaxHP() { return m_maxHP; }
-            public void SetLevel(int l) { m_level = l; }
+            public void SetLevel(int l) { }
             public void SetAttack(float a) { m_attack = a; }
             public int GetAttack() { return (int)m_attack; }
             public void SetDefense(float d) { m_defense = d; }

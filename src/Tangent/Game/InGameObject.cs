@@ -15,7 +15,6 @@ namespace Tangent.Game
         int? m_attack;
         int? m_defense;
         InGameObject m_actionTarget;
-        Color m_color = Color.white;
         AnimCallback m_attackCallback;
         protected Locomotion m_locomotion;
         protected Animator m_animator;
@@ -174,8 +173,7 @@ namespace Tangent.Game
         public virtual void OnMoveCompletion(bool canceled) { }
 
         // look
-        public void SetColor(Color c) { m_color = c; }
-        public Color GetColor() { return m_color; }
+        public void SetColor(Color c) { }
 
         public void PlayAnimation(string name)
         {

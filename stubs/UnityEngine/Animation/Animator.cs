@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
-    public enum AvatarTarget { Root, Body, LeftFoot, RightFoot, LeftHand, RightHand }
+    public enum AnimatorCullingMode { AlwaysAnimate }
+    public enum AvatarTarget { Root }
 
     public struct MatchTargetWeightMask
     {
@@ -56,7 +56,6 @@ namespace UnityEngine
         }
 
         public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
-        public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
         public void Play(string stateName, int layer, float normalizedTime)
         {
             this.stateName = stateName;
@@ -64,7 +63,6 @@ namespace UnityEngine
             startTime = Time.time - (float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * clipLength);
         }
         public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
-        public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer); }
         public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime) { Play(stateName, layer, normalizedTime); }
 
         // Any state may be played: the controller's states are not known here.

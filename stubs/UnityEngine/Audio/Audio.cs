@@ -3,7 +3,6 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        public float length { get { return 0f; } }
         internal AudioClip(string name) { this.name = name; }
     }
 

@@ -16,8 +16,6 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public Vector2 position;
-        public GameObject pointerPress;
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
     }
 
@@ -32,9 +30,8 @@ namespace UnityEngine.EventSystems
         {
             Input.SimulateTouch();
             if (go == null || !go.activeInHierarchy) return false;
-            var data = new PointerEventData(null) { position = Input.mousePosition };
+            var data = new PointerEventData(null);
             GameObject press = Execute<IPointerDownHandler>(go, h => h.OnPointerDown(data), true) ?? Handler<IPointerClickHandler>(go);
-            data.pointerPress = press;
             if (press == null) return false;
             Execute<IPointerUpHandler>(press, h => h.OnPointerUp(data), false);
             if (Handler<IPointerClickHandler>(go) == press) Execute<IPointerClickHandler>(press, h => h.OnPointerClick(data), false);

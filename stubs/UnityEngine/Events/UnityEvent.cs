@@ -10,8 +10,6 @@ namespace UnityEngine.Events
     {
         protected readonly List<D> calls = new List<D>();
         public void AddListener(D call) { calls.Add(call); }
-        public void RemoveListener(D call) { calls.Remove(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
     }
 
     public class UnityEvent : UnityEventBase<UnityAction>

@@ -29,8 +29,8 @@ namespace UnityEngine
         public static ILocalUser localUser { get; } = new LocalUser();
     }
 
-    public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
-    public enum FullScreenMovieScalingMode { None, AspectFit, AspectFill, Fill }
+    public enum FullScreenMovieControlMode { CancelOnInput }
+    public enum FullScreenMovieScalingMode { Fill }
 
     public static class Handheld
     {

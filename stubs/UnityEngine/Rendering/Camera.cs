@@ -1,7 +1,7 @@
 // Stand-in for Unity's Camera, CameraClearFlags and RectTransformUtility: working replacement (projections computed from the transform and Screen; nothing rendered), written for this headless build.
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, Depth = 3 }
 
     public class Camera : Behaviour
     {

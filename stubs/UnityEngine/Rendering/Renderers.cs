@@ -34,7 +34,6 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-        public Mesh sharedMesh;
         public void BakeMesh(Mesh mesh) { }
     }
 
@@ -45,7 +44,7 @@ namespace UnityEngine
         public Mesh mesh { get { return sharedMesh ?? (sharedMesh = new Mesh()); } set { sharedMesh = value; } }
     }
 
-    public enum LightType { Spot, Directional, Point, Area }
+    public enum LightType { Point }
 
     public class Light : Behaviour
     {

@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.SceneManagement: working replacement (scenes are not written: loading one gives an empty scene of that name), written for this headless build.
-using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {

@@ -3,7 +3,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { ScreenSpaceCamera }
 
     [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
@@ -16,7 +16,7 @@ namespace UnityEngine
 
     public class RectOffset
     {
-        public int left, right, top, bottom;
+        public int left, right;
     }
 }
 
@@ -24,8 +24,8 @@ namespace UnityEngine.UI
 {
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize }
+        public enum ScreenMatchMode { MatchWidthOrHeight }
         public ScaleMode uiScaleMode;
         public Vector2 referenceResolution = new Vector2(800, 600);
         public ScreenMatchMode screenMatchMode;
@@ -38,7 +38,6 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour
     {
-        public RectTransform content;
     }
 
     public class GridLayoutGroup : UIBehaviour
@@ -51,7 +50,6 @@ namespace UnityEngine.UI
     public class Shadow : UIBehaviour
     {
         public Color effectColor = new Color(0f, 0f, 0f, 0.5f);
-        public Vector2 effectDistance = new Vector2(1f, -1f);
     }
 
     public class Outline : Shadow

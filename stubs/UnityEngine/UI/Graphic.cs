@@ -23,7 +23,6 @@ namespace UnityEngine.UI
         public Font font;
         public int fontSize = 14;
         public int resizeTextMaxSize = 40;
-        public TextAnchor alignment;
         // Rough width of the widest line: wide (CJK) characters a full em, others half.
         public float preferredWidth
         {

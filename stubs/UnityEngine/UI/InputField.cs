@@ -6,7 +6,7 @@ namespace UnityEngine.UI
 {
     public class InputField : Selectable
     {
-        public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
+        public enum CharacterValidation { Integer }
         public class SubmitEvent : UnityEvent<string> { }
         public class OnChangeEvent : UnityEvent<string> { }
         public readonly SubmitEvent onEndEdit = new SubmitEvent();
@@ -39,11 +39,5 @@ namespace UnityEngine.UI
         public class DropdownEvent : UnityEvent<int> { }
         public readonly DropdownEvent onValueChanged = new DropdownEvent();
         public List<OptionData> options = new List<OptionData>();
-        int v;
-        public int value
-        {
-            get { return v; }
-            set { if (v == value) return; v = value; onValueChanged.Invoke(v); }
-        }
     }
 }
