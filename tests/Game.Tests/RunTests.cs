@@ -35,7 +35,10 @@ namespace Game.Tests
             int coins = int.Parse(Regex.Match(output, "sp_txt_Coincount: ([0-9]+)").Groups[1].Value);
             Assert.True(coins > 0);
             Assert.Contains("ItemId : 200001, Number : " + coins, output);
-            Assert.EndsWith("sp_txt_coin: " + (5000 + coins).ToString("N0"), output.Substring(0, output.LastIndexOf("\nsp_txt_stamina")));
+            // The run's exp passes the 20 that level 2 needs: the level-up popup comes, with its 1,000 coins.
+            Assert.Contains("StagePlayerLevelUp popup is opened", output);
+            Assert.Contains("sp_txt_playerlevel: Lv.2", output);
+            Assert.EndsWith("sp_txt_coin: " + (5000 + 1000 + coins).ToString("N0"), output.Substring(0, output.LastIndexOf("\nsp_txt_stamina")));
             Start.Run(dir, ToRun + ";wait 40");
             string next = Start.Run(dir, "wait 4;show;tap Button_OK;wait 3;show");
             Assert.Contains("StageResult popup is opened", next);
