@@ -13,7 +13,7 @@ namespace Game.Tests
             string locked = Start.Run(dir, "wait 4;tap Button_Episode;wait 2;tap sp_btn_Episode#2;wait 2;show");
             Assert.Contains("popups: StageEpisodeMapAdv", locked);
             // One run scores more than the 2,000 of quest 3001, the open condition of the Candy Kingdom.
-            string output = Start.Run(dir, "wait 4;tap Button_Run;wait 2;tap Button_AdventureRun;wait 52;tap Button_OK;wait 3;tap Button_Confirm;wait 2;"
+            string output = Start.Run(dir, "wait 4;tap Button_Run;wait 2;tap Button_AdventureRun;wait 52;tap Button_OK;wait 5;tap sp_btn_ConfirmBtn;wait 3;tap Button_Confirm;wait 2;"
                 + "tap Button_Episode;wait 2;tap sp_btn_Episode#2;wait 2;show;tap Button_Run;wait 2;show");
             Assert.Matches(@"stage: StageLobby\r?\npopups: \r?\n(.*\r?\n)*sp_txt_EpisordId: 2", output);
             Assert.Contains("popups: StageAdventureRunLobby", output);

@@ -29,18 +29,20 @@ namespace Game.Tests
         public void TheResultShowsScoreCoinsAndExpOkSendsThemElseTheNextStartResendsThem()
         {
             string dir = Start.PlayerInLobby();
-            string output = Start.Run(dir, ToRun + ";wait 40;show;tap Button_OK;wait 3;show");
+            string output = Start.Run(dir, ToRun + ";wait 40;show;tap Button_OK;wait 5;show;tap sp_btn_ConfirmBtn;wait 3;show");
             Assert.Matches("sp_txt_ScoreDigit: [1-9]", output);
             Assert.Matches("sp_txt_XPcount: [1-9]", output);
             int coins = int.Parse(Regex.Match(output, "sp_txt_Coincount: ([0-9]+)").Groups[1].Value);
             Assert.True(coins > 0);
             Assert.Contains("ItemId : 200001, Number : " + coins, output);
-            // The run's exp passes the 20 that level 2 needs: the level-up popup comes, with its 1,000 coins.
+            // The mystery boxes picked up open in the result box; then the run's exp passes the 20 that level 2 needs: the level-up
+            // popup comes, with its 1,000 coins.
+            Assert.Contains("popups: StagePopupResultBoxOpen", output);
             Assert.Contains("StagePlayerLevelUp popup is opened", output);
             Assert.Contains("sp_txt_playerlevel: Lv.2", output);
             Assert.EndsWith("sp_txt_coin: " + (5000 + 1000 + coins).ToString("N0"), output.Substring(0, output.LastIndexOf("\nsp_txt_stamina")));
             Start.Run(dir, ToRun + ";wait 40");
-            string next = Start.Run(dir, "wait 4;show;tap Button_OK;wait 3;show");
+            string next = Start.Run(dir, "wait 4;show;tap Button_OK;wait 5;tap sp_btn_ConfirmBtn;wait 3;show");
             Assert.Contains("StageResult popup is opened", next);
             Assert.EndsWith("stage: StageLobby", next.Substring(0, next.LastIndexOf("\npopups:")));
             Assert.DoesNotContain("StageResult popup", Start.Run(dir, "wait 4"));
