@@ -33,7 +33,7 @@ namespace TangentFramework
             IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(rowType));
             if (rows.Count > 0)
             {
-                MemberInfo[] columns = rows[0].Split('\t').Select(name => (MemberInfo)rowType.GetField(name.Trim()) ?? (MemberInfo)rowType.GetProperty(name.Trim()) ?? rowType.GetField(name.Trim(), BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase)).ToArray();
+                MemberInfo[] columns = rows[0].Split('\t').Select(name => (MemberInfo)rowType.GetField(name.Trim()) ?? rowType.GetProperty(name.Trim())).ToArray();
                 for (int r = 1; r < rows.Count; r++)
                 {
                     object row = Activator.CreateInstance(rowType);

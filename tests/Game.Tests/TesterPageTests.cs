@@ -55,7 +55,7 @@ namespace Game.Tests
         [Fact]
         public void LoaderLogsTheFirstNameOfItsSheet()
         {
-            Assert.Contains("Bag of Coins", Scene("Loader", "wait 1"));
+            Assert.Contains("Bunny", Scene("Loader", "wait 1"));
         }
 
         [Fact]
