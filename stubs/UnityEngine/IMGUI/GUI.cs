@@ -1,5 +1,6 @@
 // Stand-in for Unity's IMGUI (GUI, GUIStyle, GUIStyleState, GUIContent, TextAnchor): working replacement (nothing drawn; a button answers GUI.SimulateTap), written for this headless build.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -40,12 +41,13 @@ namespace UnityEngine
 
         internal static void Reset() { armed = null; seen.Clear(); seenBefore.Clear(); seenFrame = -1; }
 
-        // Arms the button with this label if OnGUI drew it in the last frame; GUI.Button with that label then returns true once.
+        // Arms the button with this label (its line breaks written as spaces) if OnGUI drew it in the last frame; GUI.Button with that label then returns true once.
         public static bool SimulateTap(string label)
         {
             Seen();
-            if (!seen.Contains(label) && !seenBefore.Contains(label)) return false;
-            armed = label;
+            string drawn = seen.Concat(seenBefore).FirstOrDefault(s => s.Replace('\n', ' ') == label);
+            if (drawn == null) return false;
+            armed = drawn;
             return true;
         }
 
