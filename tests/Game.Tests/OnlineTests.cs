@@ -100,6 +100,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheTestersTenthSfxPressShowsTheAdminPanelWhoseRowsAskTheServer()
+        {
+            string sfx = string.Concat(System.Linq.Enumerable.Repeat("tap Button_SoundSFX;", 9));
+            string output = Online(Lobby + "tap Button_Option;wait 1;" + sfx + "tap Open Admin Helper;tap Button_SoundSFX;tap Open Admin Helper;wait 1;show;"
+                + "tap Button#9;wait 1;show;tap Button#6;wait 1;show");
+            Assert.Single(Regex.Matches(output, "nothing to tap: Open Admin Helper"));
+            Assert.Contains("popups: StageOption, StageAdminHelper\n", output);
+            Assert.Equal(11, Regex.Matches(output.Substring(0, output.IndexOf("> tap Button#9")), "sp_txt_MainName: ").Count);
+            Assert.Contains("sp_txt_cash: 1,100", output);
+            Assert.Contains("sp_txt_text: delete account. It will be effective after you restart game", output);
+        }
+
+        [Fact]
         public void AServerThatDoesNotAnswerGetsTheRetryOrQuitPopup()
         {
             string output = Start.Run(Start.NewDataDir(), "wait 5;tap sp_obj_twobuttonpopup/Button_OK;wait 2;show;tap sp_obj_twobuttonpopup/Button_Cancel;wait 1;show",

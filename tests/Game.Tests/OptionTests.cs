@@ -73,7 +73,8 @@ namespace Game.Tests
         [Fact]
         public void AdminPanelDoesNotOpenForOfflineUserCode()
         {
-            string output = Start.Run(Start.PlayerInLobby(), Option + string.Concat(System.Linq.Enumerable.Repeat("tap Button_SoundSFX;", 10)) + "wait 1;show");
+            string output = Start.Run(Start.PlayerInLobby(), Option + string.Concat(System.Linq.Enumerable.Repeat("tap Button_SoundSFX;", 10)) + "wait 1;tap Open Admin Helper;show");
+            Assert.Contains("nothing to tap: Open Admin Helper", output);
             Assert.Contains("popups: StageOption\n", output);
             Assert.DoesNotContain("StageAdminHelper", output);
         }
