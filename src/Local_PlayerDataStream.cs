@@ -1056,13 +1056,11 @@ public class Local_PlayerDataStream : AbstractPlayerDataStream
 				return;
 		}
 		
-		if (priceType == 0)
+		foreach( WhatNeedToEvolveInfo info in listevolveinfo )
 		{
-			foreach( WhatNeedToEvolveInfo info in listevolveinfo )
-			{
-				ItemDecreaseWhileDataStream(0, info.SourceItemId, info.ItemValue);
+			ItemDecreaseWhileDataStream(0, info.SourceItemId, info.ItemValue);
+			if (priceType == 0)
 				percentgreat = info.Chance;
-			}
 		}
 		
 		// 확률 계산

@@ -100,6 +100,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheMedalShopListsWithItsTimeLeftSellsForMedalsAndRefreshesForDiamonds()
+        {
+            string output = Online(Lobby + "tap Button_Shop;wait 2;tap Btn_MedalTab;wait 2;tap sp_obj_DrawItem#1;wait 1;show;tap sp_obj_twobuttonpopup/Button_OK;wait 2;show;"
+                + "tap Button_Refresh;wait 1;tap sp_obj_twobuttonpopup/Button_OK;wait 2;show");
+            Assert.Contains("sp_txt_RemainmTimeDigit: 1h 29m", output);
+            Assert.Contains("sp_txt_text: Buy Finn Piece for 10 Medal?", output);
+            Assert.Contains("sp_txt_SocialpointDigit: 20", output);
+            Assert.Contains("sp_txt_cash: 95\n", output);
+            Assert.Contains("sp_txt_ShopItemName: Golden Crown", output);
+        }
+
+        [Fact]
         public void AServerThatDoesNotAnswerGetsTheRetryOrQuitPopup()
         {
             string output = Start.Run(Start.NewDataDir(), "wait 5;tap sp_obj_twobuttonpopup/Button_OK;wait 2;show;tap sp_obj_twobuttonpopup/Button_Cancel;wait 1;show",

@@ -68,10 +68,26 @@ namespace Game.Tests
             string output = Start.Run(dir, Treasures + "tap Button_Evolve;wait 1;tap Button_EmptyTreasure;wait 1;tap sp_obj_ActiveInven;tap sp_btn_SelectBtn;wait 1;"
                 + "tap Button_PlusSlot2;wait 1;show;tap Button_Dia;wait 1;tap sp_btn_CashBtn;wait 6;show");
             Assert.Contains("sp_txt_Name: Golden Gear", output);
+            Assert.Contains("sp_txt_CashBtnDigit: 30", output);
             Assert.Contains("popups: StageSetTreasure, StageEvolveTreasure, StagePopupEvolveSuccess", output);
             string again = Start.Run(dir, Treasures + "tap sp_obj_ActiveInven#1;wait 1;show");
-            Assert.Contains("sp_txt_cash: 90\n", again);
+            Assert.Contains("sp_txt_cash: 60\n", again);
             Assert.Contains("sp_txt_Name: Hero Sword+", again);
+        }
+
+        [Fact]
+        public void ShortOfDiamondsTheEvolveIsRefusedAndForCoinsItTakesOnlyTheMaterials()
+        {
+            string dir = Start.PlayerInLobby();
+            string output = Start.Run(dir, Treasures + "tap Button_Cash1;tap Button_OK;tap sp_btn_InvenExpand;tap Button_Buy;tap Button_Buy;tap Button_Buy;tap Button_Close;wait 1;"
+                + "tap Button_Evolve;wait 1;tap Button_EmptyTreasure;wait 1;tap sp_obj_ActiveInven;tap sp_btn_SelectBtn;wait 1;tap Button_PlusSlot2;wait 1;tap Button_Dia;wait 1;"
+                + "tap sp_btn_CashBtn;wait 1;show;tap Button_Cancel;tap sp_btn_CoinBtn;wait 6;show");
+            Assert.Contains("sp_txt_text: Not enough Diamond. Go to the shop?", output);
+            Assert.Contains("sp_txt_CoinBtnDigit: 0", output);
+            Assert.Contains("popups: StageSetTreasure, StageEvolveTreasure, StagePopupEvolveSuccess", output);
+            string again = Start.Run(dir, "wait 5;tap Button_Item;wait 2;show");
+            Assert.Contains("sp_txt_cash: 10\nsp_txt_coin: 5,000\n", again);
+            Assert.Contains("sp_txt_ItemNumber: 10\nsp_txt_ItemNumber: 1\nsp_txt_ExtractBtnTitle", again);
         }
 
         [Fact]
