@@ -134,7 +134,8 @@ public class ItemTableMgr : MonoSingleton<ItemTableMgr>, ILoadData
     public enum ItemEnhanceState
     {
         AbleEnhance = 0,
-        MaxEnhance
+        MaxEnhance,
+        BelowCap
     }
 
     /// <summary>
@@ -430,9 +431,10 @@ public class ItemTableMgr : MonoSingleton<ItemTableMgr>, ILoadData
     }
 
     /// <summary>
-    /// A character's level can rise while it is below its cap (DefaultCharacterMaxLevel plus
-    /// PlusCharacterMaxLevelPerBreakLimit per limit break), a treasure's while it is below
-    /// MaxTreasureEnhanceStep. Anything else, or nothing, is at its max.
+    /// BelowCap while a character's level is below its cap (DefaultCharacterMaxLevel plus
+    /// PlusCharacterMaxLevelPerBreakLimit per limit break), or a treasure's below
+    /// MaxTreasureEnhanceStep; AbleEnhance when a character at its cap can break the limit (the cap
+    /// is below LevelAbleToCharacterEvolve). Anything else, or nothing, is at its max.
     /// </summary>
     public ItemEnhanceStateInfo GetItemEnhanceState(PlayerData.UserItem userItem)
     {
@@ -446,15 +448,20 @@ public class ItemTableMgr : MonoSingleton<ItemTableMgr>, ILoadData
         if (info.ItemType == ItemInfo_ItemType.Character)
         {
             PlayerData.UserCharacterItem character = PlayerData.instance.GetUserCharacterInfo(userItem.ItemId);
-            if (character != null && character.EnhanceLevel < config.GetConfigData("DefaultCharacterMaxLevel")
-                + character.NumberBreakLimit * config.GetConfigData("PlusCharacterMaxLevelPerBreakLimit"))
+            if (character == null)
+                return state;
+            int cap = config.GetConfigData("DefaultCharacterMaxLevel")
+                + character.NumberBreakLimit * config.GetConfigData("PlusCharacterMaxLevelPerBreakLimit");
+            if (character.EnhanceLevel < cap)
+                state.State = ItemEnhanceState.BelowCap;
+            else if (cap < config.GetConfigData("LevelAbleToCharacterEvolve"))
                 state.State = ItemEnhanceState.AbleEnhance;
         }
         else if (info.ItemType == ItemInfo_ItemType.Treasure)
         {
             PlayerData.UserTreasureItem treasure = PlayerData.instance.GetUserTreasureInfo(userItem.UID);
             if (treasure != null && treasure.EnhanceLevel < config.GetConfigData("MaxTreasureEnhanceStep"))
-                state.State = ItemEnhanceState.AbleEnhance;
+                state.State = ItemEnhanceState.BelowCap;
         }
         return state;
     }

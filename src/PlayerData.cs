@@ -187,7 +187,8 @@ public partial class PlayerData : MonoSingleton<PlayerData>
         if (character == null)
             return list;
         ItemInfo info = ItemTableMgr.instance.GetItemData(character.ItemId);
-        foreach (WhatNeedToEvolveInfo need in coin ? info.ListWhatNeedToEvolve_Coin : info.ListWhatNeedToEvolve_Cash)
+        // The cash list holds what an evolve takes by price type (SubType); the cash button's is 1.
+        foreach (WhatNeedToEvolveInfo need in coin ? info.ListWhatNeedToEvolve_Coin : info.ListWhatNeedToEvolve_Cash.FindAll(n => n.SubType == 1))
             AddIfNotEnough(list, need.SourceItemId, need.ItemValue);
         return list;
     }

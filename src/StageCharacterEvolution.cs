@@ -220,9 +220,7 @@ public class StageCharacterEvolution : Stage    {
                 {
                     Enough = true;
                 }
-                // Both branches set the type to Cash, so the item named in the shortage message is
-                // the same for coin and diamond.
-                type = ItemTableMgr.ItemInfo_ItemType.Cash;
+                type = ItemTableMgr.ItemInfo_ItemType.Coin;
                 shoptype = "Gold";
             }
             if (!Enough)
@@ -252,7 +250,7 @@ public class StageCharacterEvolution : Stage    {
                             // The request is sent only after the player confirms. The character is
                             // passed as the player's item with the character's index.
                             MonoSingleton<PlayerDataMgr>.instance.EvolveCharacter(MonoSingleton<PlayerData>.instance.GetUserItem(
-                                     StageSetCharacter.Instance.characterIndex), 0, (Packet p, bool success) =>
+                                     StageSetCharacter.Instance.characterIndex), IsCashBtn ? 1 : 0, (Packet p, bool success) =>
                                      {
                                          // Success alone is not enough. The UI updates only when
                                          // the refreshed item's IsEvolve is 1.

@@ -369,6 +369,7 @@ public class StageShop : Stage, IListener
 				TabButtonOn (sp_obj_DrawOn);
                 sp_obj_DrawTap.SetActive (true);
                 break;
+                   case TabState.EXPPotion:
                    case TabState.Gold:
 					TabButtonOn (sp_obj_GoldOn);
 				    sp_obj_GoldTap.SetActive (true);
@@ -475,8 +476,8 @@ public class StageShop : Stage, IListener
 	}
 
 	/// <summary>
-	/// Fills the Draw, Diamond, Gold or Heart list. Any other state leaves item null, and the call
-	/// that follows would throw.
+	/// Fills the Draw, Diamond, Gold or Heart list; EXPPotion fills the Gold tab's list with the
+	/// potions. Any other state leaves item null, and the call that follows would throw.
 	/// </summary>
 	void ScrollRefresh (TabState state)
 	{
@@ -507,8 +508,9 @@ public class StageShop : Stage, IListener
 			Holder = sp_obj_DrawHolder;
             alarm = sp_obj_DrawAlarm;
 			break;
+		    case TabState.EXPPotion:
 		    case TabState.Gold:
-			ShopInfoList = MonoSingleton<ShopTableMgr>.instance.GetShopListByType (ShopTableMgr.ShopType.Coin);
+			ShopInfoList = MonoSingleton<ShopTableMgr>.instance.GetShopListByType (state == TabState.Gold ? ShopTableMgr.ShopType.Coin : ShopTableMgr.ShopType.ExpPotion);
 			item = m_GoldList;
 			count = ShopInfoList.Count;
 			Holder = sp_obj_GoldHolder;
