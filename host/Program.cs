@@ -44,6 +44,7 @@ public static class Program
             {
                 case "wait": EngineLoop.Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
                 case "tap": Tap(rest); break;
+                case "hold": Hold(rest); break;
                 case "type": TypeText(rest); break;
                 case "key": Input.SimulateKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); EngineLoop.Run(0.1f); break;
                 case "show": Show(); break;
@@ -105,6 +106,19 @@ public static class Program
             EventSystem.SimulateTap(target);
         else if (!GUI.SimulateTap(name))
             Console.WriteLine("nothing to tap: " + name);
+        EngineLoop.Run(0.1f);
+    }
+
+    /// <summary>hold NAME S: press NAME as a touch that stays down, run S seconds of game time, then release it.</summary>
+    static void Hold(string rest)
+    {
+        int space = rest.LastIndexOf(' ');
+        GameObject target = FindActive(rest.Substring(0, space));
+        GameObject press = EventSystem.SimulatePress(target);
+        if (press == null)
+            Console.WriteLine("nothing to hold: " + rest.Substring(0, space));
+        EngineLoop.Run(float.Parse(rest.Substring(space + 1), System.Globalization.CultureInfo.InvariantCulture));
+        EventSystem.SimulateRelease(target, press);
         EngineLoop.Run(0.1f);
     }
 

@@ -2,11 +2,13 @@
 // reply replies/<path>.json, the same every time (nothing is kept between requests); /patch/GameBaseData.xml is the
 // patch-version file replies/patch/GameBaseData.xml and /patch/<name> the folder StreamingAssets/<name> as the zip a
 // plain bundle's WWW.bytes gives; /docs/<gid> is the table StreamingAssets/datatable/<gid>.txt. Anything else is 404.
+// "{server}" in a reply stands for this server's own address (the notice addresses).
 using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
+using System.Text;
 
 string here = AppContext.BaseDirectory;
 while (!File.Exists(Path.Combine(here, "GameServer.csproj")))
@@ -29,7 +31,7 @@ while (true)
             : path.StartsWith("docs/") ? Path.Combine(assets, "datatable", path.Substring(5) + ".txt") : Path.Combine(replies, path + ".json");
         string bundle = path.StartsWith("patch/") ? Path.Combine(assets, path.Substring(6)) : null;
         if (File.Exists(file))
-            body = File.ReadAllBytes(file);
+            body = file.EndsWith(".json") ? Encoding.UTF8.GetBytes(File.ReadAllText(file).Replace("{server}", "http://127.0.0.1:" + args[0])) : File.ReadAllBytes(file);
         else if (bundle != null && Directory.Exists(bundle))
         {
             var ms = new MemoryStream();

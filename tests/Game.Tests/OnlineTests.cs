@@ -43,22 +43,29 @@ namespace Game.Tests
             }
         }
 
-        const string Lobby = "wait 8;tap Button_Close;wait 1;tap Close;wait 1;";
+        const string Lobby = "wait 8;tap Button_Close;wait 1;tap Button_Close;wait 1;tap Button_Close;wait 1;tap Button_Close;wait 1;tap Close;wait 1;";
 
         [Fact]
         public void TheOnlineStartPatchesLogsInAndShowsThePlayerOfTheReplyInTheLobby()
         {
-            string output = Online("wait 1;show;wait 8;show;tap Btn_Buy;wait 2;show;tap Button_OK;wait 1;tap Button_Close;wait 1;show");
+            string output = Online("wait 1;show;wait 8;show;tap Button_Close;wait 1;show;tap sp_img_ImgNotice;tap Button_Close;wait 1;tap Button_Close;wait 1;"
+                + "tap Btn_Buy;wait 2;show;tap Button_OK;wait 1;tap Button_Close;wait 1;show");
             Assert.Contains("downloadFiles fileInfo = ui, version = 2", output);
             Assert.Matches("loadingSuccess path = file://.*/Patch/ui", output);
             Assert.Contains("stage: StageLobby", output);
             Assert.Contains("sp_txt_playerlevel: Lv.5", output);
             Assert.Contains("sp_txt_coin: 5,000", output);
             Assert.DoesNotContain("I agree to the terms of service.", output);
+            // The lobby's queue: the web notice and the two image notices of the reply (one opens its link), at the server's address.
+            Assert.Matches(@"UniWebView: load http://127\.0\.0\.1:\d+/notice\?UserId=1001", output);
+            Assert.Equal(2, Regex.Matches(output, "StageImgNotice popup is opened").Count);
+            Assert.Matches(@"OpenURL: http://127\.0\.0\.1:\d+/notice/event1\r?\n", output);
             // The lobby's queue offers the limited event package; the stand-in store answers unpaid.
             Assert.Contains("popups: StageBM", output);
             Assert.Contains("The payment could not be completed.", output);
             Assert.Contains("popups: StageAttendance", output);
+            Assert.Contains("sp_txt_Daycount: 3", output);
+            Assert.Contains("sp_txt_Day: Day 7", output);
         }
 
         [Fact]

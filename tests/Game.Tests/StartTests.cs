@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Game.Tests
@@ -22,6 +23,17 @@ namespace Game.Tests
             Assert.DoesNotContain("StageInGame is actvied", second);
             Assert.Contains("stage: StageLobby", second);
             Assert.Contains("sp_txt_coin: 5,000", second);
+        }
+
+        [Fact]
+        public void TheBackKeyClosesAPopupLeavesTheQuestsAsksToQuitInTheLobbyAndPausesARun()
+        {
+            string output = Start.Run(Start.PlayerInLobby(), "wait 6;tap Button_Mail;wait 2;key Escape;wait 1;show;tap Button_Quest;wait 1;key Escape;wait 1;show;key Escape;wait 1;show;"
+                + "tap sp_obj_twobuttonpopup/Button_Cancel;wait 1;tap Button_Run;wait 2;tap Button_AdventureRun;wait 12;key Escape;show");
+            Assert.Equal(2, Regex.Matches(output, "stage: StageLobby\npopups: \n").Count);
+            Assert.Contains("sp_txt_text: Do you want to quit the game?", output);
+            Assert.Contains("stage: StageInGamePause", output);
+            Assert.DoesNotContain("Exception", output);
         }
     }
 }

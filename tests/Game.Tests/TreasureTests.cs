@@ -92,8 +92,12 @@ namespace Game.Tests
             Assert.Contains("sp_txt_ItemDesc_ItemName: Crystal Shard", output);
             Assert.Contains("Mystic Dust.", output);
             Assert.Contains("popups: StageSetTreasure\n", output);
-            string again = Start.Run(dir, "wait 5;tap Button_Item;wait 2;show");
+            string again = Start.Run(dir, "wait 5;tap Button_Item;wait 2;show;hold ListItemItemInvenCell(Clone)#2 1;show");
             Assert.Matches("sp_txt_ItemNumber: 10\nsp_txt_ItemNumber: 2\nsp_txt_ItemNumber: [12]\n", again);
+            // A press held past 0.5 s opens the item's tooltip; the release closes it.
+            string held = again.Substring(again.IndexOf("> hold"));
+            Assert.Contains("StageToolTip popup is opened", held);
+            Assert.Contains("popups: StageItemInven\n", held);
         }
     }
 }

@@ -29,13 +29,36 @@ namespace UnityEngine.EventSystems
         public static bool SimulateTap(GameObject go)
         {
             Input.SimulateTouch();
-            if (go == null || !go.activeInHierarchy) return false;
+            GameObject press = Press(go);
+            Release(go, press);
+            return press != null;
+        }
+
+        // A press held on go (the start's hold): the touch stays down and pointer up and click come only at SimulateRelease.
+        public static GameObject SimulatePress(GameObject go)
+        {
+            Input.HoldTouch();
+            return Press(go);
+        }
+
+        public static void SimulateRelease(GameObject go, GameObject press)
+        {
+            Input.ReleaseTouch();
+            Release(go, press);
+        }
+
+        static GameObject Press(GameObject go)
+        {
+            if (go == null || !go.activeInHierarchy) return null;
+            return Execute<IPointerDownHandler>(go, h => h.OnPointerDown(new PointerEventData(null)), true) ?? Handler<IPointerClickHandler>(go);
+        }
+
+        static void Release(GameObject go, GameObject press)
+        {
+            if (press == null) return;
             var data = new PointerEventData(null);
-            GameObject press = Execute<IPointerDownHandler>(go, h => h.OnPointerDown(data), true) ?? Handler<IPointerClickHandler>(go);
-            if (press == null) return false;
             Execute<IPointerUpHandler>(press, h => h.OnPointerUp(data), false);
             if (Handler<IPointerClickHandler>(go) == press) Execute<IPointerClickHandler>(press, h => h.OnPointerClick(data), false);
-            return true;
         }
 
         static List<T> On<T>(GameObject g) where T : class

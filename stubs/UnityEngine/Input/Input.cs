@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Mouse0 = 323 }
 
-    public enum TouchPhase { Began, Moved, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
     {
@@ -15,9 +15,11 @@ namespace UnityEngine
 
     // A simulated press is down on the next frame (GetKeyDown/GetKey), and up on the frame after (GetKeyUp).
     // A tap is a touch at the screen centre (Began on the next frame, Ended on the frame after) and, as on a device, mouse button 0 with it.
+    // A held touch (the start's hold) stays Stationary after Began until it is released: Ended on the next frame.
     public static class Input
     {
         static readonly Dictionary<KeyCode, int> pressed = new Dictionary<KeyCode, int>();
+        static bool held;
 
         public static bool multiTouchEnabled { get; set; } = true;
         public static Vector3 mousePosition { get; private set; }
@@ -27,6 +29,7 @@ namespace UnityEngine
             get
             {
                 int f = Frame(KeyCode.Mouse0);
+                if (held && Time.frameCount > f) return new[] { new Touch { position = mousePosition, phase = TouchPhase.Stationary } };
                 if (Time.frameCount != f && Time.frameCount != f + 1) return new Touch[0];
                 return new[] { new Touch { position = mousePosition, phase = Time.frameCount == f ? TouchPhase.Began : TouchPhase.Ended } };
             }
@@ -38,13 +41,15 @@ namespace UnityEngine
             return t[index];
         }
 
-        internal static void Reset() { pressed.Clear(); mousePosition = Vector3.zero; }
+        internal static void Reset() { pressed.Clear(); mousePosition = Vector3.zero; held = false; }
         public static void SimulateKey(KeyCode key) { pressed[key] = Time.frameCount; }
         internal static void SimulateTouch()
         {
             mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
             SimulateKey(KeyCode.Mouse0);
         }
+        internal static void HoldTouch() { SimulateTouch(); held = true; }
+        internal static void ReleaseTouch() { held = false; pressed[KeyCode.Mouse0] = Time.frameCount - 1; }
 
         static int Frame(KeyCode key) { return pressed.TryGetValue(key, out int f) ? f : -10; }
         public static bool GetKey(KeyCode key) { return Frame(key) == Time.frameCount; }
