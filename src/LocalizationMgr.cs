@@ -62,9 +62,9 @@ public class LocalizationMgr : MonoSingleton<LocalizationMgr>, ILoadData
 	{
 		string text = getMessage (_key, GameDefine.SelectedLanguage);
 
-		// Retries with the default language only when the selected text is null. After this step
-		// the text is never null.
-		if (text == null) {
+		// Retries with the default language when the selected text is null or empty. After this
+		// step the text is never null.
+		if (string.IsNullOrEmpty(text)) {
 			
 			CLog.Log ("LocalizationMgr, GetMessage : Not key : " + _key);
 

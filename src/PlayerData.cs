@@ -557,6 +557,8 @@ public partial class PlayerData : MonoSingleton<PlayerData>
     {
         if (behavior.m_ItemId != 0 && behavior.m_ItemId != itemId)
             return false;
+        if (behavior.m_BehaviorType == QuestTableMgr.PostconditionType.StageOpen && QuestTableMgr.instance.GetQuestInfo(behavior.m_QuestId)?.LinkedPopup_LobbyIcon != name)
+            return false;
         if (behavior.m_bEvent)
         {
             UserQuestEvent questEvent = GetUserQuestEvent(behavior.m_eventUID);

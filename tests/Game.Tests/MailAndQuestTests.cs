@@ -67,6 +67,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OnlyTheScreenItNamesAdvancesAScreenOpenGuideQuest()
+        {
+            string output = Start.Run(Start.PlayerInLobby(), "wait 6;tap Button_Mail;wait 2;tap Button_Close;wait 1;tap sp_img_GuideIcon;wait 1;tap sp_obj_RewardBtn;"
+                + "tap Button_Close;wait 1;tap Button_Shop;wait 2;tap Button_Close;wait 1;tap sp_img_GuideIcon;wait 1;tap sp_obj_RewardBtn;wait 2;show");
+            Assert.Contains("nothing to tap: sp_obj_RewardBtn", output);
+            Assert.Contains("popups: StageGuideQuest, StageQuestGetReward", output);
+        }
+
+        [Fact]
         public void OfflineThereAreNoNoticesAndTheNoticeButtonOpensNothing()
         {
             string output = Start.Run(Start.PlayerInLobby(), "wait 6;show;tap Button_Option;wait 1;tap Button_Notices;wait 1;show");

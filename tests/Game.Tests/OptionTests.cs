@@ -41,9 +41,13 @@ namespace Game.Tests
             Assert.Contains("sp_txt_text: Change the language? The game will restart.", output);
             Assert.DoesNotContain("> wait 9", output);
             Assert.Contains("\"SelectedLanguage\":22", Prefs(dir));
-            output = Start.Run(dir, Option + "show");
+            output = Start.Run(dir, Option + "show;tap sp_obj_LanguageBtn;wait 1;tap Image_Bg#1;wait 1;tap Button_OK;wait 9");
             Assert.Contains("sp_txt_Title: オプション", output);
             Assert.Contains("sp_txt_Language: 言語", output);
+            // A text the chosen language lacks shows in the default language; only the new player's nickname is blank.
+            Assert.Contains("sp_txt_Change: Change", output);
+            Assert.DoesNotMatch(@"sp_txt_(?!NickName:)\w+: \r?\n", output);
+            Assert.Contains("sp_txt_Title: 옵션", Start.Run(dir, Option + "show"));
         }
 
         [Fact]

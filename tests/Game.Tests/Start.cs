@@ -14,8 +14,11 @@ namespace Game.Tests
             return dir;
         }
 
+        /// <summary>The lobby steps of the tutorial that follow its run: the shop's draw, closing the shop, the guide quest.</summary>
+        public const string LobbyTutorial = "tap sp_obj_ShopBtn;wait 2;tap sp_obj_ShopDraw;wait 1;tap sp_obj_ShopCloseBtn;wait 2;tap sp_obj_GuideIcon;wait 5";
+
         /// <summary>The commands that take a new player from the first start through the tutorial to the lobby.</summary>
-        public const string ToLobby = "wait 30";
+        public const string ToLobby = "wait 30;" + LobbyTutorial;
 
         /// <summary>A data folder whose player has been through the first start and reached the lobby once.</summary>
         public static string PlayerInLobby()
