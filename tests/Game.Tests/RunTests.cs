@@ -80,6 +80,12 @@ namespace Game.Tests
                 root.SetParent(null, false);
             Object.Destroy(holder);
             EngineLoop.Run(30);
+            foreach (string step in Start.LobbyTutorial.Split(';').Where(c => c.StartsWith("tap ")))
+            {
+                EventSystem.SimulateTap(GameObject.Find(step.Substring(4)));
+                EngineLoop.Run(2);
+            }
+            EngineLoop.Run(3);
             EventSystem.SimulateTap(GameObject.Find("Button_Run"));
             EngineLoop.Run(2);
             EventSystem.SimulateTap(GameObject.Find("Button_AdventureRun"));
