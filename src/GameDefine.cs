@@ -1,4 +1,5 @@
-// The build's constants and switches: a plain Google-market build, offline unless GAME_SERVER_URL names a server.
+// The build's constants and switches: a plain Google-market build with Facebook (GAME_BUILD_TYPE names another eBuildType;
+// the Kakao build has no Facebook), offline unless GAME_SERVER_URL names a server.
 using System.Linq;
 
 public class GameDefine
@@ -20,7 +21,7 @@ public class GameDefine
         Sprite,
     }
 
-    public static eBuildType BuildType = eBuildType.GSP_NoSpecificPlatform;
+    public static eBuildType BuildType = System.Enum.TryParse(System.Environment.GetEnvironmentVariable("GAME_BUILD_TYPE"), out eBuildType type) ? type : eBuildType.GSP_NoSpecificPlatform;
     public static string AppName = "Runner";
     public static string BundleIdentifier = "com.example.adventuretime";
     public static string Version = "1.0.3";
@@ -42,7 +43,7 @@ public class GameDefine
     public static int UserCode_IfOfflineMode = 1;
 
     public static bool isAbleToPay = true;
-    public static bool bUseFaceBook = true;
+    public static bool bUseFaceBook = BuildType != eBuildType.Korea_Kakao;
     public static bool isDebugMode_CultureLand = false;
     public static int kakaoGetInvitableFriendLimitNumber = 100;
     public static string UTNotificationProfile = "default";

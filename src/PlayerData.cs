@@ -799,6 +799,10 @@ public partial class PlayerData : MonoSingleton<PlayerData>
             m_KakaoFriendList.Clear();
         foreach (KakaoFriendInfo info in infos)
             m_KakaoFriendList[info.id.ToString()] = info;
+        // The friends who play too become the platform friends: the server answers their game accounts.
+        List<string> registered = infos.Where(info => info.app_registered).Select(info => info.id.ToString()).ToList();
+        if (registered.Count > 0)
+            MonoSingleton<PlayerDataMgr>.instance.SendplatformFriends(registered, (p, success) => { });
     }
 
     public KakaoFriendInfo GetPlatformFriendInfo(string platformId)

@@ -165,7 +165,7 @@ public class StageOption : Stage, IListener
     {
         // These toggles are reloaded from saved state each time the popup opens, so unsaved edits
         // from a previous open are discarded.
-        SetFaceBookText(NativeHelperContainer.facebookHelper.CheckFaceBookLogin());
+        SetFaceBookText(GameDefine.bUseFaceBook && NativeHelperContainer.facebookHelper.CheckFaceBookLogin());
         SetToggle(OptionType.Notification_Stamina, MonoSingleton<PlayerData>.instance.LocalPushStamina);
         SetToggle(OptionType.Notification_FreeDraw, MonoSingleton<PlayerData>.instance.LocalPushFreeDraw);
 

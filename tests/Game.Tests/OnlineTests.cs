@@ -3,7 +3,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Game.Tests
@@ -20,7 +22,8 @@ namespace Game.Tests
             return port;
         }
 
-        static string Online(string commands)
+        /// <summary>The starts split by '|' run one after another on one data folder; the server's log of requests follows their output.</summary>
+        internal static string Online(string commands, string buildType = null)
         {
             string root = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "Game.csproj")))
@@ -29,17 +32,24 @@ namespace Game.Tests
             var info = new ProcessStartInfo("dotnet", "run --project \"" + Path.Combine(root, "stubs", "GameServer") + "\" -- " + port) { RedirectStandardOutput = true };
             using (Process server = Process.Start(info))
             {
+                string output = "", dir = Start.NewDataDir();
+                var log = new StringBuilder();
+                Task reader = null;
                 try
                 {
                     string line;
                     while ((line = server.StandardOutput.ReadLine()) != null && !line.Contains("listening")) { }
                     Assert.NotNull(line);
-                    return Start.Run(Start.NewDataDir(), commands, "", "http://127.0.0.1:" + port + "/");
+                    reader = Task.Run(() => { while ((line = server.StandardOutput.ReadLine()) != null) lock (log) log.AppendLine(line); });
+                    foreach (string start in commands.Split('|'))
+                        output += Start.Run(dir, start, "", "http://127.0.0.1:" + port + "/", buildType);
                 }
                 finally
                 {
                     server.Kill(true);
                 }
+                reader.Wait(2000);
+                lock (log) return output + log;
             }
         }
 

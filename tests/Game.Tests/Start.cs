@@ -27,7 +27,7 @@ namespace Game.Tests
             return dir;
         }
 
-        public static string Run(string dataDir, string commands, string args = "", string serverUrl = null)
+        public static string Run(string dataDir, string commands, string args = "", string serverUrl = null, string buildType = null)
         {
             var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Game.dll") + "\" " + args)
             {
@@ -38,6 +38,7 @@ namespace Game.Tests
             };
             info.Environment["GAME_DATA_DIR"] = dataDir;
             info.Environment["GAME_SERVER_URL"] = serverUrl ?? "";
+            info.Environment["GAME_BUILD_TYPE"] = buildType ?? "";
             using (Process process = Process.Start(info))
             {
                 var error = process.StandardError.ReadToEndAsync();

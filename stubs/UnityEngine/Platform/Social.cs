@@ -1,4 +1,4 @@
-// Stand-in for Unity's Social (UnityEngine.SocialPlatforms), Handheld and AndroidJavaObject/AndroidJavaClass: plain stand-in (no account signed in, no movie played, no Java plugin: calls answer default), written for this headless build.
+// Stand-in for Unity's Social (UnityEngine.SocialPlatforms), Handheld and AndroidJavaObject/AndroidJavaClass: plain stand-in (no account signed in, no movie played, no Java plugin: calls answer default, but the Kakao SDK's, see KakaoSdk.cs), written for this headless build.
 using System;
 
 namespace UnityEngine.SocialPlatforms
@@ -39,7 +39,7 @@ namespace UnityEngine
 
     public class AndroidJavaObject : IDisposable
     {
-        public void Call(string methodName, params object[] args) { }
+        public void Call(string methodName, params object[] args) { KakaoSdk.Call(methodName); }
         public void CallStatic(string methodName, params object[] args) { }
         public T GetStatic<T>(string fieldName) { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject() : default(T); }
         public void Dispose() { }
