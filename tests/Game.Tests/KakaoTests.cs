@@ -6,7 +6,7 @@ namespace Game.Tests
     /// <summary>The Kakao build (GAME_BUILD_TYPE=Korea_Kakao) against the stand-in server: jobs 1 and 2 (its log-in and terms), 16, 25, 35, 36.</summary>
     public class KakaoTests
     {
-        const string Login = "wait 10;tap Button_AccessTerm;tap Button_InfomationAgreement;tap sp_btn_Kakao;wait 8;tap Close;wait 1;";
+        const string Login = "wait 10;tap Button_AccessTerm;tap Button_InfomationAgreement;tap sp_btn_Kakao;wait 8;tap Button_Close;wait 1;tap Close;wait 1;";
 
         static string Kakao(string commands) { return OnlineTests.Online(commands, "Korea_Kakao"); }
 
