@@ -1,9 +1,5 @@
 using System.Linq;
 using System.Text.RegularExpressions;
-using RennoTro;
-using Tangent.Game;
-using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests
@@ -11,7 +7,7 @@ namespace Game.Tests
     /// <summary>Jobs 13 and 15 from the start (24, the tutorial run, is StartTests'): a run from the lobby that ends by HP drain.</summary>
     public class RunTests
     {
-        const string ToRun = "wait 4;tap Button_Run;wait 2;tap Button_AdventureRun;wait 12;show";
+        internal const string ToRun = "wait 4;tap Button_Run;wait 2;tap Button_AdventureRun;wait 12;show";
 
         [Fact]
         public void ARunStartsTakesKeysPausesResumesAndEndsWhenTheRunnerDies()
@@ -65,46 +61,27 @@ namespace Game.Tests
         }
     }
 
-    /// <summary>Job 14: the patterns put portals in random lanes, so a plain run seldom meets one. TomRunnerController.CheckItems
-    /// hands a touched portal to TomInGameManager.OnEnteringPortal; the test hands it one there, out of the runner's way.</summary>
-    [Collection("engine")]
+    /// <summary>Job 14 from the start: episode 1's portal phase holds the chase, battle and rush portals in the left, middle and
+    /// right lanes, so the lane the runner keeps decides the wave; each plays to its end and the run goes on until the result.</summary>
     public class RunWaveTests
     {
+        static string Run(string key) => Start.Run(Start.PlayerInLobby(), RunTests.ToRun + key + string.Concat(Enumerable.Repeat(";wait 2;show", 22)));
+
         [Fact]
-        public void PortalsStartTheBattleChaseAndRushWaves()
+        public void APortalMetInARunOpensItsWaveWhichPlaysToItsEndThenTheRunGoesOn()
         {
-            InProcess.Fresh();
-            UIBuilderMgr.DicUIBuilders.Clear();
-            GameObject holder = Object.Instantiate(AssetBundle.LoadFromFile(Application.streamingAssetsPath + "/Scenes").LoadAsset<GameObject>("OutGameScene"));
-            foreach (Transform root in holder.transform.Cast<Transform>().ToList())
-                root.SetParent(null, false);
-            Object.Destroy(holder);
-            EngineLoop.Run(30);
-            EventSystem.SimulateTap(GameObject.Find("Button_Run"));
-            EngineLoop.Run(2);
-            EventSystem.SimulateTap(GameObject.Find("Button_AdventureRun"));
-            EngineLoop.Run(12);
-            var game = (TomInGameManager)TomRunner.InGameManager.Instance;
-            var battle = (ATBattleManager)BattleManager.Instance;
-            Assert.Equal(ATBattleManager.MODE.NORMAL, battle.GetMode());
-            game.OnEnteringPortal((TomInGameObject)game.AddItem(battle.GetMain().GetPosition() - Vector3.forward * 50, 200041));
-            EngineLoop.Run(3);
-            Assert.Equal(ATBattleManager.MODE.CHASE, battle.GetMode());
-            Assert.IsType<ATIceKing>(Assert.Single(battle.GetHostileObjects(battle.GetMain())));
-            game.OnExitingFromPortal(null);
-            EngineLoop.Run(3);
-            game.OnEnteringPortal((TomInGameObject)game.AddItem(battle.GetMain().GetPosition() - Vector3.forward * 50, 200045));
-            EngineLoop.Run(3);
-            Assert.Equal(ATBattleManager.MODE.RUSH, battle.GetMode());
-            game.OnExitingFromPortal(null);
-            EngineLoop.Run(3);
-            game.OnEnteringPortal((TomInGameObject)game.AddItem(battle.GetMain().GetPosition() - Vector3.forward * 50, 200043));
-            EngineLoop.Run(3);
-            Assert.Equal(ATBattleManager.MODE.BATTLE, battle.GetMode());
-            Assert.NotEmpty(battle.GetHostileObjects(battle.GetMain()));
-            EngineLoop.Run(20);
-            Assert.Equal(ATBattleManager.MODE.NORMAL, battle.GetMode());
-            Assert.False(battle.GetMain().IsDead());
+            string battle = Run("");
+            // The battle counts its time down as HP seconds; the runner's shots fell the mobs, so the waves and the exit portal
+            // come before the time is out, and normal running resumes.
+            var times = Regex.Matches(battle, "sp_txt_HeartTime: ([0-9]+)");
+            Assert.True(times.Count > 3 && int.Parse(times[times.Count - 1].Groups[1].Value) > 2);
+            Assert.Contains("stage: StageInGame", battle.Substring(times[times.Count - 1].Index + 30));
+            foreach (var (output, wave) in new[] { (battle, "ATBattle Mode Wave"), (Run(";key LeftArrow"), "ATBattle Manager"), (Run(";key RightArrow"), "ATRush Mode Wave") })
+            {
+                Assert.Contains("TextFx_Text: " + wave, output);
+                Assert.Contains("stage: StageResult", output);
+                Assert.DoesNotContain("Exception", output);
+            }
         }
     }
 }

@@ -125,7 +125,7 @@ namespace Tangent.Game
         public virtual void Attack(InGameObject target, IGOAction action)
         {
             if (target == null || target.IsDead()) return;
-            float dmg = action != null ? action.GetMainValue() : GetAttack();
+            float dmg = GetAttack();
             if (Random.Range(0f, 1f) < GetCriticalChance()) dmg *= 2f;
             dmg = Mathf.Max(0f, dmg - target.GetDefense());
             BattleManager.Instance.UpdateHP(-dmg, target, action, false);
@@ -134,6 +134,8 @@ namespace Tangent.Game
         public void AttackWithAnimationCallback(IGOAction action, AnimCallback cb)
         {
             m_attackCallback = cb;
+            // No clip here raises the attack event, so the attack lands at once.
+            Anim_AttackCallback(0);
         }
 
         public void Anim_AttackCallback(int index)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Physics, colliders, Rigidbody, RaycastHit, Ray and Plane: plain stand-in (queries hit nothing; Ray and Plane compute), written for this headless build.
+// Stand-in for Unity's Physics, colliders, Rigidbody, RaycastHit, Ray and Plane: plain stand-in (queries hit nothing but the capsule sweep, which finds the colliders whose bounds it passes near; Ray and Plane compute), written for this headless build.
 namespace UnityEngine
 {
     public struct Ray
@@ -37,7 +37,13 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true, isTrigger;
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center, size;
+        public override Bounds bounds { get { return new Bounds(transform.position + center, size); } }
     }
 
     public class MeshCollider : Collider { public Mesh sharedMesh; }
@@ -49,13 +55,25 @@ namespace UnityEngine
         public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius) { }
     }
 
-    // Nothing is ever hit: there is no physics world.
+    // Nothing is hit but by the capsule sweep (a bullet's hit check): there is no physics world.
     public static class Physics
     {
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask) { hitInfo = new RaycastHit(); return false; }
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
-        public static int CapsuleCastNonAlloc(Vector3 point1, Vector3 point2, float radius, Vector3 direction, RaycastHit[] results, float maxDistance) { return 0; }
+        public static int CapsuleCastNonAlloc(Vector3 point1, Vector3 point2, float radius, Vector3 direction, RaycastHit[] results, float maxDistance)
+        {
+            int count = 0;
+            Vector3 line = point2 - point1;
+            foreach (Collider c in Object.FindObjectsOfType<Collider>())
+            {
+                Bounds b = c.bounds;
+                Vector3 near = point1 + line * (line.sqrMagnitude > 0f ? Mathf.Clamp01(Vector3.Dot(b.center - point1, line) / line.sqrMagnitude) : 0f), gap = near - b.center;
+                if (c.enabled && count < results.Length && Mathf.Abs(gap.x) <= b.extents.x + radius && Mathf.Abs(gap.y) <= b.extents.y + radius && Mathf.Abs(gap.z) <= b.extents.z + radius)
+                    results[count++] = new RaycastHit { collider = c, point = near, distance = Vector3.Distance(point1, near) };
+            }
+            return count;
+        }
         public static Collider[] OverlapSphere(Vector3 position, float radius) { return new Collider[0]; }
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) { return new Collider[0]; }
     }
