@@ -49,10 +49,10 @@ namespace Game.Tests
         {
             string dir = Start.PlayerInLobby();
             Start.Run(dir, "wait 4;tap Button_Character;wait 2;tap sp_img_CharIcon#3;wait 1;tap sp_obj_BuyNowBtn;wait 1;tap sp_obj_twobuttonpopup/Button_OK;wait 2;tap Button_CharConfirm;wait 1;tap sp_obj_SeletBtnSecond;wait 1");
-            string output = Start.Run(dir, ToRun + ";tap Image_Bg;wait 1;show;wait 25;show;tap Button_Pause;tap Button_GiveUp;wait 3;show");
+            string output = Start.Run(dir, ToRun + ";tap Image_Bg;wait 1;show;wait 42;show;tap Button_Pause;tap Button_GiveUp;wait 3;show");
             Assert.Contains("sp_txt_RingChargeCount: 50\n", output);
             Assert.Contains("sp_txt_RingChargeCount: 59\n", output);
-            string relayed = output.Substring(output.IndexOf("> wait 25"));
+            string relayed = output.Substring(output.IndexOf("> wait 42"));
             Assert.Contains("stage: StageInGame", relayed.Substring(0, relayed.IndexOf("> tap Button_Pause")));
             Assert.DoesNotContain("sp_txt_RingChargeCount", relayed);
             Assert.True(int.Parse(Regex.Match(relayed, "sp_txt_coin: ([0-9]+)").Groups[1].Value) > 50);
