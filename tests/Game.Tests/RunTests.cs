@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 13 and 15 from the start (24, the tutorial run, is StartTests'): a run from the lobby that ends by HP drain.</summary>
+    /// <summary>Jobs 13 and 15 from the start (24, the tutorial run, is StartTests'): a run from the lobby that ends by HP drain or at the episode's end.</summary>
     public class RunTests
     {
         const string ToRun = "wait 4;tap Button_Run;wait 2;tap Button_AdventureRun;wait 12;show";
@@ -49,18 +49,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithNoStaminaLeftTheRunIsRefusedAndTheHeartShopOffered()
+        {
+            string giveUp = "tap Button_Run;wait 2;tap Button_AdventureRun;wait 5;tap Button_Pause;tap Button_GiveUp;wait 3;tap Button_OK;wait 2;";
+            string output = Start.Run(Start.PlayerInLobby(), "wait 4;" + string.Concat(Enumerable.Repeat(giveUp, 5)) + "tap Button_Run;wait 2;tap Button_AdventureRun;wait 1;show;tap sp_obj_twobuttonpopup/Button_OK;wait 2;show");
+            Assert.Contains("sp_txt_text: Not enough Hearts. Go to the shop?", output);
+            Assert.Contains("popups: StageShop\n", output);
+            Assert.Contains("sp_txt_Name: Energy Refill", output);
+        }
+
+        [Fact]
         public void TheSwitchSpendsARingAndWhenARunnerDiesTheOtherRunsOnUntilTheResult()
         {
             string dir = Start.PlayerInLobby();
             Start.Run(dir, "wait 4;tap Button_Character;wait 2;tap sp_img_CharIcon#3;wait 1;tap sp_obj_BuyNowBtn;wait 1;tap sp_obj_twobuttonpopup/Button_OK;wait 2;tap Button_CharConfirm;wait 1;tap sp_obj_SeletBtnSecond;wait 1");
-            string output = Start.Run(dir, ToRun + ";tap Image_Bg;wait 1;show;wait 25;show;tap Button_Pause;tap Button_GiveUp;wait 3;show");
+            string output = Start.Run(dir, ToRun + ";tap Image_Bg;wait 1;show;wait 27;show;wait 10;show");
             Assert.Contains("sp_txt_RingChargeCount: 50\n", output);
             Assert.Contains("sp_txt_RingChargeCount: 59\n", output);
-            string relayed = output.Substring(output.IndexOf("> wait 25"));
-            Assert.Contains("stage: StageInGame", relayed.Substring(0, relayed.IndexOf("> tap Button_Pause")));
+            string relayed = output.Substring(output.IndexOf("> wait 27"));
+            Assert.Contains("stage: StageInGame", relayed.Substring(0, relayed.IndexOf("> wait 10")));
             Assert.DoesNotContain("sp_txt_RingChargeCount", relayed);
             Assert.True(int.Parse(Regex.Match(relayed, "sp_txt_coin: ([0-9]+)").Groups[1].Value) > 50);
+            // The runner that took over reaches the episode's end: the result opens with the run's score.
+            int score = int.Parse(Regex.Match(relayed, "sp_txt_score: ([0-9]+)").Groups[1].Value);
             Assert.Contains("stage: StageResult", relayed);
+            Assert.Contains("sp_txt_ScoreDigit: " + score.ToString("N0"), relayed);
             Assert.DoesNotContain("Exception", output);
         }
     }

@@ -1,0 +1,36 @@
+using System.Linq;
+using RennoTro;
+using Tangent.Game;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Job 13: Space in a run goes through TomInGameInputManager.UseSkill to the runner's SkillManager and the InGameSkill
+    /// below it; nothing is printed of it, so the test looks at the skill itself.</summary>
+    [Collection("engine")]
+    public class RunSkillTests
+    {
+        [Fact]
+        public void SpaceUsesTheRunnersSkill()
+        {
+            InProcess.Fresh();
+            UIBuilderMgr.DicUIBuilders.Clear();
+            GameObject holder = Object.Instantiate(AssetBundle.LoadFromFile(Application.streamingAssetsPath + "/Scenes").LoadAsset<GameObject>("OutGameScene"));
+            foreach (Transform root in holder.transform.Cast<Transform>().ToList())
+                root.SetParent(null, false);
+            Object.Destroy(holder);
+            EngineLoop.Run(30);
+            EventSystem.SimulateTap(GameObject.Find("Button_Run"));
+            EngineLoop.Run(2);
+            EventSystem.SimulateTap(GameObject.Find("Button_AdventureRun"));
+            EngineLoop.Run(12);
+            InGameSkill skill = ((ATBattleManager)BattleManager.Instance).GetMain().GetComponentInChildren<InGameSkill>();
+            Assert.False(skill.isActive);
+            Input.SimulateKey(KeyCode.Space);
+            EngineLoop.Run(0.1f);
+            Assert.True(skill.isActive);
+        }
+    }
+}
