@@ -89,7 +89,7 @@ namespace Game.Tests
             var times = Regex.Matches(battle, "sp_txt_HeartTime: ([0-9]+)");
             Assert.True(times.Count > 3 && int.Parse(times[times.Count - 1].Groups[1].Value) > 2);
             Assert.Contains("stage: StageInGame", battle.Substring(times[times.Count - 1].Index + 30));
-            foreach (var (output, wave) in new[] { (battle, "ATBattle Mode Wave"), (Run(";key LeftArrow"), "ATBattle Manager"), (Run(";key RightArrow"), "ATRush Mode Wave") })
+            foreach (var (output, wave) in new[] { (battle, "Battle!"), (Run(";key LeftArrow"), "Chase!"), (Run(";key RightArrow"), "Rush!") })
             {
                 Assert.Contains("TextFx_Text: " + wave, output);
                 Assert.Contains("stage: StageResult", output);
