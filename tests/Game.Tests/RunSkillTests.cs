@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using RennoTro;
 using Tangent.Game;
 using UnityEngine;
@@ -17,10 +18,7 @@ namespace Game.Tests
         {
             InProcess.Fresh();
             UIBuilderMgr.DicUIBuilders.Clear();
-            GameObject holder = Object.Instantiate(AssetBundle.LoadFromFile(Application.streamingAssetsPath + "/Scenes").LoadAsset<GameObject>("OutGameScene"));
-            foreach (Transform root in holder.transform.Cast<Transform>().ToList())
-                root.SetParent(null, false);
-            Object.Destroy(holder);
+            typeof(Program).GetMethod("BuildScene", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { "OutGameScene" });
             EngineLoop.Run(30);
             foreach (string step in Start.LobbyTutorial.Split(';').Where(c => c.StartsWith("tap ")))
             {
