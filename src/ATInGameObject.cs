@@ -61,8 +61,8 @@ public abstract class ATInGameObject : InGameObject
 
     public override Vector3 GetCollisionCenter()
     {
-        // This builds on m_platformUp, the up vector, and not on the position.
-        return m_platformUp + Vector3.up * GetRadius();
+        // This builds on m_platformPos, the path-space position.
+        return m_platformPos + Vector3.up * GetRadius();
     }
 
 	public override Vector3 GetPosition()
