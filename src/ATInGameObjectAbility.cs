@@ -315,7 +315,7 @@ public class ATInGameObjectAbility : ATInGameObject
 		// Only reached when no buff of this effect exists yet; with itemid 0 the info is null and
 		// this returns false.
 		bool flag = AddItemBuffData(buffType, callback, itemAbilityInfo, true);
-		if (flag)
+		if (flag && BuffList[buffType].Count > 0)
 		{
 			BuffList[buffType][0].ExecuteBuff(0);
 		}
@@ -346,8 +346,8 @@ public class ATInGameObjectAbility : ATInGameObject
 
 	/// <summary>
 	/// The bDecimal path scales by 0.01, so a table value of 150 becomes 1.5. Without a callback
-	/// nothing is added but true is still returned, and the caller then indexes a possibly empty
-	/// list.
+	/// nothing is added but true is still returned, so the caller checks the list before indexing
+	/// it.
 	/// </summary>
 	protected bool AddItemBuffData(ItemTableMgr.Ability_Effect buffType, Callback callback, ItemAbilityInfo info, bool bDecimal = false)
 	{
@@ -429,9 +429,8 @@ public class ATInGameObjectAbility : ATInGameObject
 
 	public bool CheckBuffEffect(ItemTableMgr.Ability_Effect buffType)
 	{
-		// Reads the last buff of the effect; the dictionary lookup throws when the effect has no
-		// entry.
-		Tangent.Game.Buff buff = GetBuff(buffType, BuffList[buffType].Count - 1);
+		// Reads the last buff of the effect; an effect with no entry yields no buff.
+		Tangent.Game.Buff buff = GetBuff(buffType, BuffList.ContainsKey(buffType) ? BuffList[buffType].Count - 1 : -1);
 		if (buff == null)
 		{
 			return false;
