@@ -42,9 +42,9 @@ public class ATPet : ATInGameObject
     {
         protected override bool CheckExecutionTrigger()
         {
-            // Each trigger check pulls the pet to a spot above and right of itself before deciding
+            // Each trigger check pulls the pet to a spot above and right of the runner before deciding
             // whether to shoot.
-            base.GetOwner().Move(base.GetOwner().GetPosition() + (Vector3.up * 2f) + (Vector3.right * 0.3f), 100f);
+            base.GetOwner().Move(((ATBattleManager) Tangent.Game.BattleManager.Instance).GetMain().GetPosition() + (Vector3.up * 2f) + (Vector3.right * 0.3f), 100f);
             return base.CheckExecutionTrigger();
         }
     }
