@@ -249,9 +249,9 @@ class WhirlerAI : ATAttackAI
         float dist = temp.magnitude;
         float angle = 30.0f;
 
-        // With count 3 the integer loop runs i = -1 and 0, launching two missiles at -10 and 0
-        // degrees.
-        for(int i = -count / 2; i < count / 2; ++i)
+        // With count 3 the integer loop runs i = -1, 0 and 1, launching three missiles at -10, 0
+        // and 10 degrees.
+        for(int i = -count / 2; i <= count / 2; ++i)
         {
             Vector3 temp2 = Quaternion.AngleAxis(i*(angle / (float)count), Vector3.up) * temp;
             // Dividing by the distance normalizes the direction, giving every missile speed 5.
