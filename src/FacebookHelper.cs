@@ -138,10 +138,7 @@ public class FacebookHelper : MonoBehaviour
                                     MonoSingleton<StageMgr>.instance.SetLoadingIndicator(true, StageMgr.LoadingIndicatorLayer.Server);
                                     MonoSingleton<UserBehaviorMgr>.instance.ImmediatelyCompleteUserBehavior(faceBookQuestInfo.Id, result2 => 
                                     {
-                                        if (result2)
-                                        {
-                                            MonoSingleton<StageMgr>.instance.SetLoadingIndicator(false, StageMgr.LoadingIndicatorLayer.Server);
-                                        }
+                                        MonoSingleton<StageMgr>.instance.SetLoadingIndicator(false, StageMgr.LoadingIndicatorLayer.Server);
                                     });
                                 }
                             }
