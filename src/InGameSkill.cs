@@ -69,9 +69,12 @@ public class InGameSkill : MonoBehaviour
     /// </summary>
     public void OnExpire()
     {
-        m_runner.PlayAnimation("run", 0.2f, float.NegativeInfinity, -1);
+        if (m_runner)
+        {
+            m_runner.PlayAnimation("run", 0.2f, float.NegativeInfinity, -1);
 
-        ShowEffect();
+            ShowEffect();
+        }
         Reset();
     }
 
