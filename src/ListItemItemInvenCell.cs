@@ -172,8 +172,9 @@ public class ListItemItemInvenCell : ListItem, IPointerDownHandler, IPointerUpHa
 			case "ListItemItemInvenCell(Clone)":
 				if (this.selectFunc != null)
 				{
-					// In multi-extract mode a tap is ignored once 20 items are selected.
-					if (StageItemInven.IsMultiExtract && StageItemInven.listSelectItem.Count >= 20)
+					// In multi-extract mode a tap on an unselected item is ignored once 20 items are selected.
+					if (StageItemInven.IsMultiExtract && StageItemInven.listSelectItem.Count >= 20
+						&& !StageItemInven.listSelectItem.Exists(item => itemData != null && item.ItemId == itemData.ItemId))
 					{
 						return;
 					}
@@ -209,7 +210,7 @@ public class ListItemItemInvenCell : ListItem, IPointerDownHandler, IPointerUpHa
 		{
 			elapsedTime_pointerDown += Time.smoothDeltaTime;
 		}
-		if (!OpenPopup && elapsedTime_pointerDown > 0.5)
+		if (!OpenPopup && itemData != null && elapsedTime_pointerDown > 0.5)
 		{
 			MonoSingleton<StageMgr>.instance.OpenPopup("StageToolTip", UTIL.Hash("Iteminfo", MonoSingleton<ItemTableMgr>.instance.GetItemData(itemData.ItemId), "PosY", this.transform.localPosition.y), str => { });
 			OpenPopup = true;
