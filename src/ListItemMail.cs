@@ -70,6 +70,8 @@ public class ListItemMail : RennoTro.ListItem
 
     public void SyncItemData(int index, PlayerData.UserMail item,StageMail.MailType type)
     {
+        if (this.itemData != item)
+            this.remainTime = DateTime.MinValue;
         this.itemData = item;
         this._index = index;
         this.MailType = type;
@@ -165,6 +167,8 @@ public class ListItemMail : RennoTro.ListItem
                 {
                     this.sp_txt_RewardName.gameObject.SetActive(false);
                     this.sp_img_Icon.gameObject.SetActive(false);
+                    this.sp_btn_Collect.gameObject.SetActive(false);
+                    this.sp_btn_Use.gameObject.SetActive(false);
                 }
 
             }
@@ -346,10 +350,13 @@ public class ListItemMail : RennoTro.ListItem
 
                 if(_mainReceive != null)
                 {
+                    int pending = _mainReceive.GetInvocationList().Length;
+                    bool anySuccess = false;
                     // Every fetch appended by ItemRefresh is handed this same callback.
                     _mainReceive(new AbstractPlayerDataStream.OnResult((Packet p2, bool success2) =>
                     {
-                        if (success2)
+                        if (success2) anySuccess = true;
+                        if (--pending == 0 && anySuccess)
                         {
                             for (int i = 0; i < infolist.Count; i++)
                             {
