@@ -59,6 +59,11 @@ public class ListItemManager<ListItemClass>
 
     public void Remove(ListItemClass item)
     {
-        this.m_list.Remove(item);
+        int i = this.m_list.IndexOf(item);
+        if (i != -1)
+        {
+            this.m_list.RemoveAt(i);
+            this.UID.RemoveAt(i);
+        }
     }
 }
