@@ -175,6 +175,7 @@ public class LocalizationMgr : MonoSingleton<LocalizationMgr>, ILoadData
             if (tableData.Length > 0)
             {
                 dicLocalization.Clear();
+                dicLoadingTip.Clear();
                 foreach (Localization data in tableData)
                 {
                     // The first row with a key is kept, and later duplicates are only logged.
