@@ -132,6 +132,9 @@ public class OngoingGameDataMgr : MonoSingleton<OngoingGameDataMgr>, IListener
         ongoingGameData = new OngoingGameData();
 
         saveData();
+
+        if (_callback != null)
+            _callback();
     }
 
     public void ClearData()
@@ -392,25 +395,32 @@ public class OngoingGameDataMgr : MonoSingleton<OngoingGameDataMgr>, IListener
 				PlayerData.EpisodeBestScore myEpisodeDistance = MonoSingleton<PlayerData>.instance.GetMyEpisodeDistance(MonoSingleton<PlayerData>.instance.CurEpisodeID);
 				if (myEpisodeDistance != null)
 				{
-					// The two checks are independent and each writes both distances, the second
-					// using the older LastDistance from the copy read above; when both are
-					// exceeded the later call writes LastDistance back to its previous value.
+					// The two checks are independent and each writes both distances; the second
+					// keeps the LastDistance written by the first when both are exceeded.
 					if (myEpisodeDistance.LastDistance < ongoingGameData.MileStone)
 						MonoSingleton<PlayerData>.instance.SetMyEpisodeDistance(MonoSingleton<PlayerData>.instance.CurEpisodeID, myEpisodeDistance.LongestDistance, ongoingGameData.MileStone);
 
 					if (myEpisodeDistance.LongestDistance < ongoingGameData.MileStone)
-						MonoSingleton<PlayerData>.instance.SetMyEpisodeDistance(MonoSingleton<PlayerData>.instance.CurEpisodeID, ongoingGameData.MileStone, myEpisodeDistance.LastDistance);
+						MonoSingleton<PlayerData>.instance.SetMyEpisodeDistance(MonoSingleton<PlayerData>.instance.CurEpisodeID, ongoingGameData.MileStone, myEpisodeDistance.LastDistance < ongoingGameData.MileStone ? ongoingGameData.MileStone : myEpisodeDistance.LastDistance);
 				}
 				else
 					MonoSingleton<PlayerData>.instance.SetMyEpisodeDistance(MonoSingleton<PlayerData>.instance.CurEpisodeID, ongoingGameData.MileStone, ongoingGameData.MileStone);
 
-				// Rewards, the quest reporting in PlayGachaEffect and the round reset only happen
-				// for a freshly played round; a resend from the popup leaves the saved round in
-				// place.
+				// Rewards and the quest reporting in PlayGachaEffect only happen for a freshly
+				// played round; a resend from the popup resets the saved round and runs the
+				// stored callback.
 				if (!isFeedbackOfPopup)
 				{
 					CustomNetwork.GAMERESULT resultinfo = p as CustomNetwork.GAMERESULT;
 					StartCoroutine(PlayGachaEffect(resultinfo, LevelupPopup));
+				}
+				else
+				{
+					ongoingGameData = new OngoingGameData();
+					saveData();
+
+					if (callback != null)
+						callback();
 				}
 			}
 		});
@@ -689,9 +699,9 @@ public class OngoingGameDataMgr : MonoSingleton<OngoingGameDataMgr>, IListener
 			//CollectCount_SpringCoin
 			ItemInfo iteminfo = MonoSingleton<ItemTableMgr>.instance.GetItemData(itemid);
 			// A coin collected while the last jump was a pogo jump also counts toward the
-			// spring-coin quest. This runs once per postcondition type of the item, so an item
-			// with several types adds the spring-coin count several times.
-			if (iteminfo.ItemType == ItemTableMgr.ItemInfo_ItemType.InGameCoin)
+			// spring-coin quest. It is counted only on the first postcondition type, so an item
+			// with several types adds the spring-coin count once.
+			if (i == 0 && iteminfo.ItemType == ItemTableMgr.ItemInfo_ItemType.InGameCoin)
 			{
 				TomInGameManager inGameManager = (TomInGameManager)TomRunner.InGameManager.Instance;
 				if (inGameManager.GetMainCharacter() != null && inGameManager.GetMainCharacter().GetPrevJumpType() == TomRunnerController.JUMPTYPE.POGO)
