@@ -750,7 +750,7 @@ public class PatternsTableMgr : MonoSingleton<PatternsTableMgr>, ILoadData
 				return temp;
 			}
 		}
-		return m_waterPatternSettingTable [large ? "EndRushWave_Big" : "EndRushWave"];
+		return m_waterPatternSettingTable [large ? "EndWaterWave_Big" : "EndWaterWave"];
 	}
 
 	/// <summary>
