@@ -258,22 +258,31 @@ public class PlatformHelper : MonoBehaviour
 
         if (www.error == null)
         {
-            JsonData getData = JsonMapper.ToObject(www.text);
-            // A missing field or non-numeric value throws inside the coroutine. The coroutine then
-            // stops without calling the callback, so callers waiting on it hang.
-            kakaoUserId = long.Parse(getData["id"].ToString());
-            kakaoUUId = getData["uuid"].ToString();
-            kakao_remaining_invite_count = int.Parse(getData["remaining_invite_count"].ToString());
-            kakao_remaining_group_msg_count = int.Parse(getData["remaining_group_msg_count"].ToString());
+            bool isSuccess = true;
+            try
+            {
+                JsonData getData = JsonMapper.ToObject(www.text);
+                // A missing field or non-numeric value throws here. It is caught below and the
+                // callback then receives false.
+                kakaoUserId = long.Parse(getData["id"].ToString());
+                kakaoUUId = getData["uuid"].ToString();
+                kakao_remaining_invite_count = int.Parse(getData["remaining_invite_count"].ToString());
+                kakao_remaining_group_msg_count = int.Parse(getData["remaining_group_msg_count"].ToString());
 
-            JsonData elements = getData["properties"];
-            KakaoUserProperties infos = JsonMapper.ToObject<KakaoUserProperties>(elements.ToJson() as string);
-            // msg_blocked is compared as the string "true". Any other value, including a different
-            // casing, counts as not blocked.
-            kakao_msg_blocked = (infos.msg_blocked == "true") ? true : false;
+                JsonData elements = getData["properties"];
+                KakaoUserProperties infos = JsonMapper.ToObject<KakaoUserProperties>(elements.ToJson() as string);
+                // msg_blocked is compared as the string "true". Any other value, including a different
+                // casing, counts as not blocked.
+                kakao_msg_blocked = (infos.msg_blocked == "true") ? true : false;
+            }
+            catch (Exception e)
+            {
+                CLog.LogError("KakaoPlatformHelper.getKakaoUserInfo error msg = " + e.Message);
+                isSuccess = false;
+            }
 
             if (callback != null)
-                callback(true);
+                callback(isSuccess);
         }
         else
         {
