@@ -230,8 +230,8 @@ public abstract class PlatformNode : Tangent.Game.InGameObject
 
         for (int i = 0; i < bones.Count; ++i)
         {
-            // A single bone divides zero by zero here, giving t as NaN.
-            float t = 1.0f / (bones.Count - 1) * i;
+            // A single bone sits at t = 0.
+            float t = bones.Count > 1 ? 1.0f / (bones.Count - 1) * i : 0.0f;
             Vector3 center, tangent, up, gravity;
             GetPositionAndTangent(t, out center, out tangent, out up, out gravity);
             if (bones[i] != null)
@@ -310,31 +310,35 @@ public abstract class PlatformNode : Tangent.Game.InGameObject
         MeshRenderer meshRenderer = go.AddComponent<MeshRenderer>();
 
         MeshFilter[] meshFilters = go.GetComponentsInChildren<MeshFilter>();
-        CombineInstance[] combine = new CombineInstance[meshFilters.Length];
-        HashSet<Material> materials = new HashSet<Material>();
+        List<CombineInstance> combine = new List<CombineInstance>();
+        List<Material> materials = new List<Material>();
 
         for (int i = 0; i < meshFilters.Length; i++)
         {
             MeshFilter curMF = meshFilters[i];
-            combine[i].mesh = curMF.sharedMesh;
             // Brings each child mesh into go's local space so the combined mesh sits where the
             // children were.
-            combine[i].transform = go.transform.localToWorldMatrix.inverse * curMF.transform.localToWorldMatrix;
+            Matrix4x4 localMatrix = go.transform.localToWorldMatrix.inverse * curMF.transform.localToWorldMatrix;
             meshFilters[i].gameObject.active = false;
 
             Material[] mtrls = curMF.GetComponent<MeshRenderer>().sharedMaterials;
 
-            for (int j = 0; j < mtrls.Length; j++)
-                if (mtrls[j] != null)
-                    materials.Add(mtrls[j]);
+            int subCount = curMF.sharedMesh != null ? curMF.sharedMesh.subMeshCount : 0;
+            for (int j = 0; j < subCount; j++)
+            {
+                CombineInstance ci = new CombineInstance();
+                ci.mesh = curMF.sharedMesh;
+                ci.subMeshIndex = j;
+                ci.transform = localMatrix;
+                combine.Add(ci);
+                materials.Add(j < mtrls.Length ? mtrls[j] : null);
+            }
         }
 
         meshFilter.mesh = new Mesh();
 
-        meshFilter.mesh.CombineMeshes(combine);
-        Material[] materialsArray = new Material[materials.Count];
-        materials.CopyTo(materialsArray);
-        meshRenderer.sharedMaterials = materialsArray;
+        meshFilter.mesh.CombineMeshes(combine.ToArray(), false);
+        meshRenderer.sharedMaterials = materials.ToArray();
 
         go.active = true;
     }

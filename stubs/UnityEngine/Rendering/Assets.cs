@@ -51,12 +51,14 @@ namespace UnityEngine
 
     public class Mesh : Object
     {
-        public void CombineMeshes(CombineInstance[] combine) { }
+        public int subMeshCount = 1;
+        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true) { }
     }
 
     public struct CombineInstance
     {
         public Mesh mesh;
+        public int subMeshIndex;
         public Matrix4x4 transform;
     }
 
