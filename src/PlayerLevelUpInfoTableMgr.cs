@@ -131,8 +131,11 @@ public class PlayerLevelUpInfoTableMgr : MonoSingleton<PlayerLevelUpInfoTableMgr
 			return 0;
 
 		// Ratio of exp to this level's threshold, e.g. 150 of 600 gives 0.25; the value is not
-		// clamped, so exp above the threshold gives more than 1. Level 1 has Exp 0, so this
-		// divides by zero and yields infinity or NaN.
+		// clamped, so exp above the threshold gives more than 1. Level 1 has Exp 0, so it
+		// reports 0.
+		if (nowinfo.Exp == 0)
+			return 0;
+
 		expper = ((float)exp / (float)nowinfo.Exp);
 		
 		return expper;
