@@ -360,6 +360,10 @@ namespace RennoTro
             {
                 loadObj = allObj.transform.FindChild(pName).gameObject;
             }
+            else
+            {
+                loadObj = allObj;
+            }
 
             if (!dicUIPrefabs.ContainsKey(loadObj.name))
             {
