@@ -26,6 +26,7 @@ namespace RennoTro
         public IntDelegate onDropdownValueChanged;
         public PointerEventDataDelegate onPointerUp;
         public PointerEventDataDelegate onPointerDown;
+        private bool listenersWired;
         private void OnBtnClick()
         {
             if (onBtnClick != null)
@@ -103,7 +104,7 @@ namespace RennoTro
 
         /// <summary>
         /// Registration comes before listener wiring. Without an ElementMgr among the parents
-        /// nothing is wired, and this widget raises none of these callbacks.
+        /// nothing is wired until AddElement finds one, and until then this widget raises none of these callbacks.
         /// </summary>
         private void Awake()
         {
@@ -114,6 +115,7 @@ namespace RennoTro
                 return;
             }
             elementMgr.AddElement(gameObject.GetInstanceID(), this);
+            listenersWired = true;
 
             Button btn = this.GetComponent<Button>();
             if (btn != null)
@@ -163,6 +165,11 @@ namespace RennoTro
             if (elementMgr == null)
             {
                 CLog.LogWarning("elementMgr is null");
+                return;
+            }
+            if (!listenersWired)
+            {
+                Awake();
                 return;
             }
             elementMgr.AddElement(gameObject.GetInstanceID(), this);
