@@ -159,13 +159,18 @@ namespace RennoTro
 
         private bool TriggerEvent(string eventName, object data)
         {
-            // The loop walks the live table by index. A handler that adds or removes listeners
-            // re-sorts or shifts the table, which changes which entries later indexes reach.
-            for (int nLoop = 0; nLoop < m_ListenerTable.Count; ++nLoop)
+            // The loop walks a copy of the table taken before delivery, so handlers that add or
+            // remove listeners do not change which entries this event reaches; a listener detached
+            // by an earlier handler is skipped.
+            List<SListenerInfo> listeners = new List<SListenerInfo>(m_ListenerTable);
+            for (int nLoop = 0; nLoop < listeners.Count; ++nLoop)
             {
+                if (CheckListener(m_ListenerTable, listeners[nLoop].listener) == -1)
+                    continue;
+
                 // The handler's result does not stop delivery; every registered listener is called
                 // and this method always returns true.
-                if (m_ListenerTable[nLoop].listener.HandleEvent(eventName, data) == true)
+                if (listeners[nLoop].listener.HandleEvent(eventName, data) == true)
                     continue;
             }
 
