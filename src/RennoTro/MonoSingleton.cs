@@ -48,8 +48,8 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T
     private void Awake()
     {
         // Only the first instance claims the slot and runs Init. A T that the getter found before
-        // its own Awake sees the slot filled and skips Init.
-        if (m_Instance == null)
+        // its own Awake already holds the slot and runs Init here.
+        if (m_Instance == null || m_Instance == this)
         {
             m_Instance = this as T; 
             m_Instance.Init();
