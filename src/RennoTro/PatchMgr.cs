@@ -52,6 +52,11 @@ namespace RennoTro
             errorCode = PatchMgr.enumError.None;
             curFileProgress = 0.0f;
             allFileProgress = 0.0f;
+
+            elapseTimeFromConnectPatchServer = 0.0f;
+            openedPopupForFailConnectPatchServer = false;
+            startConnectPatchServer = false;
+            finishConnectPatchServer = false;
         }
 
         void Update()
@@ -62,7 +67,7 @@ namespace RennoTro
            }
 
 
-            if (elapseTimeFromConnectPatchServer > GameDefine.MaxWaitingTime_ConnectPatchServer)
+            if (elapseTimeFromConnectPatchServer > GameDefine.MaxWaitingTime_ConnectPatchServer && openedPopupForFailConnectPatchServer == false)
             {
                 openedPopupForFailConnectPatchServer = true;
                 errorCode = PatchMgr.enumError.IsNotAbleToConnectServer;
@@ -173,8 +178,6 @@ namespace RennoTro
 			
 			curFileProgress = 1.0f;
 			allFileProgress = (curIdx + curFileProgress) / allCount;
-			
-			www.Dispose();
 
 		}
 		
@@ -213,6 +216,7 @@ namespace RennoTro
 				{
                     errorCode = PatchMgr.enumError.PatchFileDownLoadError;
 					CLog.Log("PatchMgr.cs downloadFiles / "+wwwFile.error+": "+wwwFile.url);
+					wwwFile.Dispose();
 					break;
 				}
 
@@ -226,6 +230,7 @@ namespace RennoTro
                 writer.Write(wwwFile.bytes);
                 writer.Close();
                 fs.Close();
+                wwwFile.Dispose();
 
                 nCurIdx++;
                 UTIL.PreSetInt(fileInfo, StreamObjectDB.DicPatchFile[fileInfo]);
