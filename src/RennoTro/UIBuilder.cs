@@ -8,7 +8,7 @@ namespace RennoTro
 
         void Awake()
         {
-            // Keyed by runtime type name. Only the first instance of each type is kept.
+            // Keyed by runtime type name. Only the first live instance of each type is kept.
             UIBuilderMgr.AddUIBuilder(this.GetType().ToString(), this);
         }
 

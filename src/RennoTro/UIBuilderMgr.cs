@@ -13,10 +13,10 @@ namespace RennoTro
         #region UIBuilder
         public static void AddUIBuilder(string key, UIBuilder builder)
         {
-            // The first builder for a key wins, and later ones are ignored without a log.
-            if (!DicUIBuilders.ContainsKey(key))
+            // The first live builder for a key wins, and later ones are ignored without a log while it lives.
+            if (!DicUIBuilders.ContainsKey(key) || DicUIBuilders[key] == null)
             {
-                DicUIBuilders.Add(key, builder);
+                DicUIBuilders[key] = builder;
             }
         }
 
