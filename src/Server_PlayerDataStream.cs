@@ -123,7 +123,8 @@ public class Server_PlayerDataStream : AbstractPlayerDataStream
                             // = 1260 s.
                             int afterSeconds = MonoSingleton<PlayerData>.instance.m_Stamina2TimeSeconds + ((stamina2MaxCount - 1) - MonoSingleton<PlayerData>.instance.Stamina2) * chargingTime;
                             CLog.Log(string.Format("Stamina2LocalPushTime(s) : {0}", afterSeconds));
-                            NativeHelperContainer.pushHelper.CreateScheduledNotifications(afterSeconds, GameDefine.AppName, "stamina2 pull", PushHelper.PushId.UseStamina2, null, null);
+                            if (NativeHelperContainer.pushHelper)
+                                NativeHelperContainer.pushHelper.CreateScheduledNotifications(afterSeconds, GameDefine.AppName, "stamina2 pull", PushHelper.PushId.UseStamina2, null, null);
                         }
                     }
                 }
@@ -1364,7 +1365,7 @@ public class Server_PlayerDataStream : AbstractPlayerDataStream
 
         }
 
-        ServerManager.Network.UpdateEventQuest(null, (TangentFramework.HttpNetwork.Packet p) =>
+        ServerManager.Network.UpdateEventQuest(quests, (TangentFramework.HttpNetwork.Packet p) =>
         {
             StageMgr.instance.SetLoadingIndicator(false, StageMgr.LoadingIndicatorLayer.Server);
             if (p.ERROR == 0)
