@@ -107,7 +107,7 @@ public class ShopTableMgr : RennoTro.MonoSingleton<ShopTableMgr>
         {
             ShopCSV[] infos = GameDefine.IsTableEncodedAsJson ? Utils.GetInstance_Docs<ShopCSV[]>(docs.dataString) : Utils.GetInstance_Docs<ShopCSV[]>(docs.Lines);
 
-            if (infos.Length > 0)
+            if (infos != null && infos.Length > 0)
             {
                 // An empty sheet leaves the old table in place, or null on first load.
                 m_shopTable = new Dictionary<int, ShopInfo>();
