@@ -921,9 +921,13 @@ public class StageAdventureRunLobby : RennoTro.Stage, RennoTro.IListener
 
     void SetBasicScollMove ()
     {
+        if (MonoSingleton<PlayerData>.instance.GetFriendMyRank() == null)
+        {
+            return;
+        }
         float cellHeight = nowHolder.GetComponent<GridLayoutGroup>().cellSize.y;
         int myIndex = FriendsRankingSortDataList.FindIndex(item => item.UserId == MonoSingleton<PlayerData>.instance.GetFriendMyRank().UserId);
-        float gap = cellHeight + myIndex;
+        float gap = cellHeight + nowHolder.GetComponent<GridLayoutGroup>().spacing.y;
         Vector2 vector = new Vector2(nowHolder.transform.localPosition.x, 0);
         vector.y = myIndex * gap;
         nowHolder.transform.localPosition = vector;
