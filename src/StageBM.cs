@@ -34,11 +34,12 @@ public class StageBM : Stage {
 	public override void OnPopupOpened (System.Collections.Hashtable hash, Action<string> callback)
 	{
 		PopupCallback = callback;
+		InAppInfo = null;
 		if (hash.ContainsKey ("Data")) {
 			EventBM =(QuestEventInfo) hash["Data"];
-			SetBMUI();
 			if(EventBM != null)
 			{
+				SetBMUI();
 				OpenImgNotice();
 			}
 		}
@@ -132,10 +133,10 @@ public class StageBM : Stage {
 	//해당 이벤트 재호출 X
 	public void SetTodayShow()
 	{
-		if(sp_obj_ToggleOn.gameObject.activeSelf == true)
+		if(EventBM != null && sp_obj_ToggleOn.gameObject.activeSelf == true)
 		{
-			// This records today's date as yyyyMMdd under a key per event UID, and only when the
-			// toggle is on.
+			// This records today's date as yyyyMMdd under a key per event UID, and only when an
+			// event is shown and the toggle is on.
 			PlayerPrefs.SetString("GetEventBM_"+EventBM.UID.ToString(),System.DateTime.Now.ToString("yyyyMMdd"));
 		}
 	}
