@@ -114,7 +114,7 @@ public class StageCharacterBreakLimit : Stage
         }
         sp_txt_Level.text = _Level.ToString();
         // Shows the lower of the cap and the character's enhance level.
-        if (_Level <= MonoSingleton<PlayerData>.instance.GetUserCharacterInfo(_CharId).EnhanceLevel)
+        if (_UserChar == null || _Level <= _UserChar.EnhanceLevel)
         {
             sp_txt_ChLevel.text = _Level.ToString();
         }
@@ -127,7 +127,7 @@ public class StageCharacterBreakLimit : Stage
         var _EnhanceType = _ItemAbilityInfoList.FindAll(items => items.EnhanceType == ItemTableMgr.ItemAbility_EnhanceType.SkillLevel);
         // The skill shown is the one that opens at the next break step; if there is none, the
         // previous icon and name stay.
-        var _SKillInfo = _EnhanceType.Find(items => items.OpenLevel == _UserChar.NumberBreakLimit + 1);
+        var _SKillInfo = _EnhanceType.Find(items => items.OpenLevel == (_UserChar != null ? _UserChar.NumberBreakLimit : 0) + 1);
         if (_SKillInfo != null)
         {
             var _AbilityInfo = MonoSingleton<ItemTableMgr>.instance.GetAbilityData(_SKillInfo.AbilityId);
@@ -155,14 +155,14 @@ public class StageCharacterBreakLimit : Stage
             }
             sp_txt_ChExpText.text = (0).ToString() + " / " + (float)_table.Exp;
             // Kept until after the break succeeds, when it replaces the EXP text.
-            m_NextLevel = (float)MonoSingleton<PlayerData>.instance.GetUserCharacterInfo(_CharId).Exp + " / " + (float)_table.Exp;
+            m_NextLevel = (_UserChar != null ? (float)_UserChar.Exp : 0f) + " / " + (float)_table.Exp;
         }
         else
         {
             sp_txt_ChExpText.text = LocalizationMgr.GetMessage(-204);
         }
         //돌파 정보
-        var _NeedLimitBreak = _Info.ListWhatNeedToBreakLimit.FindAll(items => items.Step == _UserChar.NumberBreakLimit + 1);
+        var _NeedLimitBreak = _Info.ListWhatNeedToBreakLimit.FindAll(items => items.Step == (_UserChar != null ? _UserChar.NumberBreakLimit : 0) + 1);
         foreach (var _Need in _NeedLimitBreak)
         {
             var _Item = MonoSingleton<ItemTableMgr>.instance.GetItemData(_Need.SourceItemId);
