@@ -583,8 +583,8 @@ public class StageCharacterLevelUp : Stage
     private void UserExpItem(int itemid)
     {
         // This value is only compared for the MaxEnhance check below. PlusExp is reseeded from the
-        // stored Exp on press, so this adds the stored experience a second time.
-        float characterCurrentExp = (float)MonoSingleton<PlayerData>.instance.GetUserCharacterInfo(StageSetCharacter.Instance.characterIndex).Exp + PlusExp;
+        // stored Exp on press, so it already includes the stored experience.
+        float characterCurrentExp = (float)PlusExp;
         CharacterNeedExpForLevelUpInfo captainCurrentExpInfo = MonoSingleton<CharacterNeedExpForLevelUpTableMgr>.instance.GetCharacterLevelInfoFromLevel(StageSetCharacter.Instance.characterLevel);
         PlayerData.UserItem userinfo = MonoSingleton<PlayerData>.instance.GetUserItem(StageSetCharacter.Instance.characterIndex);
         ItemEnhanceStateInfo itemInfo = MonoSingleton<ItemTableMgr>.instance.GetItemEnhanceState(userinfo);
@@ -696,10 +696,10 @@ public class StageCharacterLevelUp : Stage
                 else
                 {
                     // Levels are consumed one at a time up to the evolve level. Each level's need
-                    // is subtracted from PlusExp and added to a running count that is compared
-                    // against PlusExp. For example, with PlusExp 250 and needs of 100 then 120,
-                    // the first level passes (100 <= 250) and leaves 150. The running count is now
-                    // 220, which exceeds 150, so the loop stops after one level.
+                    // is compared against the remaining PlusExp and subtracted from it. For
+                    // example, with PlusExp 250 and needs of 100 then 120, the first level passes
+                    // (100 <= 250) and leaves 150, then the second passes (120 <= 150) and
+                    // leaves 30.
                     if (PlusExp >= nextLvExpItemInfo.Exp)
                     {
                         // Effect slots are reused modulo 10, so at most ten level-up effect
@@ -715,7 +715,7 @@ public class StageCharacterLevelUp : Stage
                         int count = 0;
                         for (int i = nowLv + UpLevel + 1; i <= MonoSingleton<ConfigTableMgr>.instance.GetConfigData("LevelAbleToCharacterEvolve"); i++)
                         {
-                            count += MonoSingleton<CharacterNeedExpForLevelUpTableMgr>.instance.GetCharacterLevelInfoFromLevel(i).Exp;
+                            count = MonoSingleton<CharacterNeedExpForLevelUpTableMgr>.instance.GetCharacterLevelInfoFromLevel(i).Exp;
 
                             if (count <= PlusExp)
                             {
