@@ -64,6 +64,7 @@ public class StageEpisodeMapAdv : RennoTro.Stage
 
 	public override void OnPopupOpened(Hashtable hash, Action<string> callback)
 	{
+		PopupCallback = callback;
 		// Setup waits for the server reply; when it fails nothing is filled and the flags keep
 		// their old values.
 		MonoSingleton<PlayerDataMgr>.instance.GetMyEpisodeBestScore(delegate(Packet p, bool success)
