@@ -399,10 +399,12 @@ public class StageEvolveTreasure : Stage	 {
 					// When no material type matches a case, nothing is refreshed and no effect
 					// plays, so the buttons stay disabled.
 					if (_mainReceive != null) {
-						// The chained requests all receive this callback, so the effect may start
-						// once for each inventory that succeeds.
+						// The chained requests all receive this callback; the effect starts only
+						// for the first inventory that succeeds.
+						bool effectStarted = false;
 						_mainReceive((pAck, success2)=>{
-							if (success2){
+							if (success2 && !effectStarted){
+								effectStarted = true;
 								PlayerData.instance.ActiveAnimation(true);
 								SoundMgr.PlaySound2D (ESOUND_TYPE.UI, "TreasureEnhance");
 								StartCoroutine(OnEvolveEffect());
