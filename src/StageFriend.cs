@@ -202,8 +202,8 @@ public class StageFriend : Stage, IListener
     {
         MonoSingleton<StageMgr>.instance.SetLoadingIndicator(true, StageMgr.LoadingIndicatorLayer.UI);
 
-        // The loading indicator is turned on before this check, but it is only turned off inside
-        // the branch. When the hash has no valid Type, the indicator stays on.
+        // The loading indicator is turned on before this check and turned off at the end of the
+        // branch. When the hash has no valid Type, it is turned off in the else branch.
         if (hash.ContainsKey("Type") && Utils.IsEnumParseName(typeof(FriendsItemType), hash["Type"].ToString()))
         {
             
@@ -228,6 +228,10 @@ public class StageFriend : Stage, IListener
             hash["Type"] = FriendsItemType.None.ToString();
 
             BuildUI.Instance.SetCanvasSortOder(gameObject.name, false);
+            MonoSingleton<StageMgr>.instance.SetLoadingIndicator(false, StageMgr.LoadingIndicatorLayer.UI);
+        }
+        else
+        {
             MonoSingleton<StageMgr>.instance.SetLoadingIndicator(false, StageMgr.LoadingIndicatorLayer.UI);
         }
     }
