@@ -326,21 +326,19 @@ public class StageGuideQuest : Stage, IListener
         float percent = (float)UserInfo.Value / (float)Info.Postcondition.Value;
         listRewardInfo.Clear();
 
-        // At most two reward icons are shown. Rewards whose item data is missing would fail at
-        // item1.Icon.
+        // At most two reward icons are shown. A gacha reward takes its icon from the gacha
+        // table, any other from the item table; a reward found in neither shows no icon.
         sp_img_Reward1.gameObject.SetActive(Info.ListQuestReward.Count > 0);
         if(sp_img_Reward1.gameObject.activeSelf)
         {
-            ItemInfo item1 = MonoSingleton<ItemTableMgr>.instance.GetItemData(Info.ListQuestReward[0].ItemId);
-            sp_img_Reward1.sprite = DataMgr.instance.GetSprite(item1.Icon);
+            sp_img_Reward1.sprite = GetRewardSprite(Info.ListQuestReward[0]);
             sp_txt_RewardText1.text = Info.ListQuestReward[0].Number.ToString();
         }
 
         sp_img_Reward2.gameObject.SetActive(Info.ListQuestReward.Count > 1);
         if(sp_img_Reward2.gameObject.activeSelf)
         {
-            ItemInfo item2 = MonoSingleton<ItemTableMgr>.instance.GetItemData(Info.ListQuestReward[1].ItemId);
-            sp_img_Reward2.sprite = DataMgr.instance.GetSprite(item2.Icon);
+            sp_img_Reward2.sprite = GetRewardSprite(Info.ListQuestReward[1]);
             sp_txt_RewardText2.text = Info.ListQuestReward[1].Number.ToString();
         }
         if (Info.ListQuestReward != null)
@@ -350,6 +348,17 @@ public class StageGuideQuest : Stage, IListener
         ActiveBtn(percent >= 1f);
     }
 
+
+    Sprite GetRewardSprite(QuestRewardInfo reward)
+    {
+        if (reward.IsGacha == 1)
+        {
+            GachaInfo gacha = MonoSingleton<GachaTableMgr>.instance.GetGachaInfo(reward.ItemId);
+            return gacha != null ? DataMgr.instance.GetSprite(gacha.Icon) : null;
+        }
+        ItemInfo item = MonoSingleton<ItemTableMgr>.instance.GetItemData(reward.ItemId);
+        return item != null ? DataMgr.instance.GetSprite(item.Icon) : null;
+    }
 
     /// <summary>
     /// Each line break or ';' counts as a 35-unit line, raising the balloon bottom from 170. For
@@ -425,7 +434,7 @@ public class StageGuideQuest : Stage, IListener
                 }
                 else
                 {
-                    PlayerData.UserCharacterItem userData = MonoSingleton<PlayerData>.instance.m_RelayCharacterList.Find((item) => item.ItemId == Info.Postcondition.Id);
+                    PlayerData.UserCharacterItem userData = MonoSingleton<PlayerData>.instance.m_RelayCharacterList.Find((item) => item != null && item.ItemId == Info.Postcondition.Id);
                     if (userData != null)
                     {
                         return true;
