@@ -221,6 +221,7 @@ public class StageItemInven : Stage, IListener
 			parent.GetChild(i).gameObject.SetActive(false);
 		}
 		m_ItemInvenList.Clear();
+		MysteryItem = null;
 		AddScrollItem();
 
 	}
