@@ -189,16 +189,20 @@ public class StageMail : RennoTro.Stage, IListener
 
                     if(MailCheck)
                     {
-                        // The first mail seen with an item id becomes the carrier, and later mails
-                        // add their count to its first gift. Example: mails giving item 5 ×3 and
-                        // item 5 ×4 leave one entry with item 5 ×7. This changes the Number on
-                        // that mail object itself.
+                        // A copy of the first mail's gift seen with an item id becomes the carrier,
+                        // and later mails add their count to it. Example: mails giving item 5 ×3
+                        // and item 5 ×4 leave one entry with item 5 ×7. The mails in the player's
+                        // list keep their own counts.
                         if (maillist.Find(item => item.giftList[0].ItemId == mail.giftList[0].ItemId) != null)
                         {
                             maillist.Find(item => item.giftList[0].ItemId == mail.giftList[0].ItemId).giftList[0].Number += mail.giftList[0].Number;
                         }
                         else
-                            maillist.Add(mail);
+                        {
+                            PlayerData.UserMail carrier = new PlayerData.UserMail();
+                            carrier.giftList.Add(new PlayerData.UserItem(mail.giftList[0].ItemId, mail.giftList[0].Number));
+                            maillist.Add(carrier);
+                        }
                     }
                 }
 
@@ -298,13 +302,6 @@ public class StageMail : RennoTro.Stage, IListener
                         }
                     }, false);
                     //우편 보상 얻은곳 엔드
-                    var item = MonoSingleton<ItemTableMgr>.instance.GetItemData(maillist[i].giftList[0].ItemId);
-                    // The item looked up here uses the group index i, not an index inside the
-                    // group.
-                    if (item != null && item.ItemType == ItemTableMgr.ItemInfo_ItemType.Treasure)
-                    {
-                        MonoSingleton<UserBehaviorMgr>.instance.OnOutGameUserBehavior(QuestTableMgr.PostconditionType.CollectCount_Treasures, maillist[i].giftList[0].Number, maillist[i].giftList[0].ItemId);
-                    }
                 }
 
                 // Starts empty, so only inventories touched by this collection are reloaded.
