@@ -193,24 +193,25 @@ public class StagePopupBooster : RennoTro.Stage
 
     void buyRefresh(Packet p)
     {
+        //구입시 UI에 랜덤부스터 랜덤을 띄우기 위함
+        if (BoosterInfo.ItemId == 300004)
+        {
+            BuyItemInfo _buyItemInfo = p as BuyItemInfo;
+            //구입후 재접속전까지 유지 하기위해 PlayerData에 저장
+            MonoSingleton<PlayerData>.instance.m_RandomBooster = _buyItemInfo.ranodItemId;
+        }
+
+        if (StageAdventureRunLobby.m_BoosterItem_Handler != null)
+        {
+            // The item id is cast directly to the lobby's ItemType, so the enum values must
+            // match the booster item ids.
+            StageAdventureRunLobby.m_BoosterItem_Handler((StageAdventureRunLobby.ItemType)(BoosterInfo.ItemId));
+        }
+
         //구입시 토스트 메시지 한번만 발동
         if (MonoSingleton<StageMgr>.instance.CurPopupName != "StageToast")
         {
             MonoSingleton<StageMgr>.instance.CloseCurPopup(true, true);
-            //구입시 UI에 랜덤부스터 랜덤을 띄우기 위함
-            if (BoosterInfo.ItemId == 300004)
-            {
-                BuyItemInfo _buyItemInfo = p as BuyItemInfo;
-                //구입후 재접속전까지 유지 하기위해 PlayerData에 저장
-                MonoSingleton<PlayerData>.instance.m_RandomBooster = _buyItemInfo.ranodItemId;
-            }
-
-            if (StageAdventureRunLobby.m_BoosterItem_Handler != null)
-            {
-                // The item id is cast directly to the lobby's ItemType, so the enum values must
-                // match the booster item ids.
-                StageAdventureRunLobby.m_BoosterItem_Handler((StageAdventureRunLobby.ItemType)(BoosterInfo.ItemId));
-            }
 
             //구매 성공창 뛰우기
             MonoSingleton<StageMgr>.instance.OpenPopup("StageToast", UTIL.Hash("TextInfo", LocalizationMgr.GetMessage(10902), "LocalPosition", new Vector3(-2f, 0, 0)), delegate (string str)
@@ -220,6 +221,10 @@ public class StagePopupBooster : RennoTro.Stage
                     sp_btn_BuyBtn.interactable = true;
                 }
             });
+        }
+        else
+        {
+            sp_btn_BuyBtn.interactable = true;
         }
     }
 }
