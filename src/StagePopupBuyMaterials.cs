@@ -139,16 +139,16 @@ public class StagePopupBuyMaterials : Stage {
         //결제수단이 캐쉬라면 캐쉬 / 미스틱미스라면 미스틱 미스 
         if (IsCash) {
             priceId = 2; //다이아몬드 = 2
-            // The affordability check uses the single-unit price, while BuyMaterial is sent
-            // NeedtoNumber, which can differ from the displayed total.
-            cost = MaterialData.CashPrices;            
+            // The affordability check uses the unit price times NeedtoNumber, the amount sent to
+            // BuyMaterial, matching the displayed total.
+            cost = (long)MaterialData.CashPrices * NeedtoNumber;            
             myCashOrMat = MonoSingleton<PlayerData>.instance.Cash;
         }
         else {
             // Item id 12 is the crafting currency, looked up as an owned material. Diamonds (id 2)
             // are read from PlayerData.Cash instead.
             priceId = 12; //미스틱 미스 = 12
-            cost = MaterialData.ExtractsPrices;            
+            cost = (long)MaterialData.ExtractsPrices * NeedtoNumber;            
             
             if (materiallist.Find(item => item.ItemId == priceId) != null)
                 myCashOrMat = materiallist.Find(item => item.ItemId == priceId).Number;
