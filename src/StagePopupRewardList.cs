@@ -71,10 +71,9 @@ public class StagePopupRewardList : Stage
 		{
 			List<PlayerData.UserItem> couponList = (List<PlayerData.UserItem>)hash ["Coupon"];
 
-			for (int i = 0; i < couponList.Count; i++) {
-				// Adds the same coupon list once per item. Every row therefore shows
-				// couponList[0]; a coupon with more than three items overflows the three rows.
-				RewardItemList.Add (couponList);
+			for (int i = 0; i < couponList.Count && i < ItemList.Count; i++) {
+				// Adds each coupon item as its own row, up to the number of rows.
+				RewardItemList.Add (new List<PlayerData.UserItem> { couponList [i] });
 			}
 
 			SettingUI ();
