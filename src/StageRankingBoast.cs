@@ -132,11 +132,13 @@ public class StageRankingBoast : Stage {
                 }
                 break;
             case "sp_btn_SendBtn":
-                MonoSingleton<StageMgr>.instance.OpenPopup("StagePopupBoast", Hash("FriendsInfo", SelectUserFriends, "TemplateId", PlatformHelper.kakao_gamemsg_newrecordIdTemplateId, "Value", MonoSingleton<PlayerData>.instance.GetFriendMyRank().BestScroe), (str) => {
+                MonoSingleton<StageMgr>.instance.OpenPopup("StagePopupBoast", Hash("FriendsInfo", new List<PlayerData.UserFriend>(SelectUserFriends), "TemplateId", PlatformHelper.kakao_gamemsg_newrecordIdTemplateId, "Value", MonoSingleton<PlayerData>.instance.GetFriendMyRank().BestScroe), (str) => {
                 });
+                SelectUserFriends.Clear();
+                sp_btn_SendBtn.interactable = false;
 
                 // Clears the check marks and reopens selection on every visible item after
-                // sending; SelectUserFriends itself is not cleared here.
+                // sending; SelectUserFriends is cleared as well.
                 if (GameDefine.DynamicScrollOn)
                 {
                     ListItemRankingBoast[] objList = sp_obj_Holder.transform.GetComponentsInChildren<ListItemRankingBoast>();
@@ -192,9 +194,9 @@ public class StageRankingBoast : Stage {
 
     void NomalScrollInit()
     {
-        // Binds rows to the full platform friend list, not to the filtered FriendsList; rows are
+        // Binds rows to the filtered FriendsList; rows are
         // created only when the pool is too short and leftovers are hidden rather than destroyed.
-        List<PlayerData.UserFriend> friendslist = MonoSingleton<PlayerData>.instance.GetPlatformFriendList();
+        List<PlayerData.UserFriend> friendslist = FriendsList;
       
         for(int i = 0; i < friendslist.Count; i++)
         {

@@ -42,7 +42,7 @@ namespace Game.Tests
                 + "tap sp_btn_Select;wait 1;tap sp_btn_SendBtn;wait 1;show;tap sp_btn_Confirm;wait 2");
             Assert.Contains("popups: StageRankingBoast", output);
             Assert.Contains("sp_txt_Name: Nightowl", output);
-            Assert.Contains("sp_txt_MainInfo: Main Info Boast Pinky", output);
+            Assert.Contains("sp_txt_MainInfo: Main Info Boast Nightowl", output);
             Assert.Contains("POST /friend/SendKaKaoGameMessage", output);
             Assert.Contains("POST /kakao/v1/api/talk/message/send", output);
             Assert.Contains("StageToast popup is opened", output);
