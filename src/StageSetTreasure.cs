@@ -914,14 +914,12 @@ public class StageSetTreasure : Stage
         }
         SelectTreasure = null;
 
-        // Higher grade comes first. With equal grades a larger UID returns -1; otherwise 0 is
-        // returned, and the reverse case is never given as 1.
+        // Higher grade comes first. With equal grades a larger UID comes first.
         if (GetTreasureInfo(item1).Grade > GetTreasureInfo(item2).Grade)
             return -1;
-        else if (GetTreasureInfo(item1).Grade == GetTreasureInfo(item2).Grade)
-            if (item1.UID > item2.UID)
-                return -1;
-        return 0;
+        else if (GetTreasureInfo(item1).Grade < GetTreasureInfo(item2).Grade)
+            return 1;
+        return item2.UID.CompareTo(item1.UID);
     }
 
 
@@ -936,10 +934,9 @@ public class StageSetTreasure : Stage
 
         if (GetTreasureInfo(item1).Grade < GetTreasureInfo(item2).Grade)
             return -1;
-        else if (GetTreasureInfo(item1).Grade == GetTreasureInfo(item2).Grade)
-            if (item1.UID > item2.UID)
-                return -1;
-        return 0;
+        else if (GetTreasureInfo(item1).Grade > GetTreasureInfo(item2).Grade)
+            return 1;
+        return item2.UID.CompareTo(item1.UID);
     }
 
     //진화
@@ -955,10 +952,9 @@ public class StageSetTreasure : Stage
         // grade comparers.
         if (item1.IsEvolve > item2.IsEvolve)
             return -1;
-        else if (item1.IsEvolve == item2.IsEvolve)
-            if (item1.UID > item2.UID)
-                return -1;
-        return 0;
+        else if (item1.IsEvolve < item2.IsEvolve)
+            return 1;
+        return item2.UID.CompareTo(item1.UID);
     }
 
     //미진화
@@ -972,10 +968,9 @@ public class StageSetTreasure : Stage
 
         if (item1.IsEvolve < item2.IsEvolve)
             return -1;
-        else if (item1.IsEvolve == item2.IsEvolve)
-            if (item1.UID > item2.UID)
-                return -1;
-        return 0;
+        else if (item1.IsEvolve > item2.IsEvolve)
+            return 1;
+        return item2.UID.CompareTo(item1.UID);
     }
 
     ItemInfo GetTreasureInfo(PlayerData.UserTreasureItem item)
