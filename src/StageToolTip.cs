@@ -67,9 +67,8 @@ public class StageToolTip : Stage
         float width = sp_img_BG.rectTransform.rect.width * cs.scaleFactor;
         float height = sp_img_BG.rectTransform.rect.height * cs.scaleFactor;
 
-        // Needs at least one active touch; GetTouch(0) throws when there are no touches, for
-        // example with mouse input.
-        localPoint = Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);
+        // Uses the first active touch, or the mouse position when there are no touches.
+        localPoint = Camera.main.ScreenToWorldPoint(Input.touchCount > 0 ? (Vector3)Input.GetTouch(0).position : Input.mousePosition);
         localPoint = RectTransformUtility.WorldToScreenPoint(cs.worldCamera, localPoint);
 
         Vector2 outPoint;
