@@ -46,6 +46,8 @@ public class StageWebView : RennoTro.Stage, RennoTro.IListener
 	{
 		PopupCallback = callback;
         url = MonoSingleton<PlayerData>.instance.m_WebViewURL;
+		// Every opening loads its own page, so a page loaded by an earlier opening is not shown again.
+		isInit = false;
 
 		// Extra bottom inset in pixels, used only for the login notice.
 		int _pluse = 0;
@@ -216,7 +218,7 @@ public class StageWebView : RennoTro.Stage, RennoTro.IListener
 		// screen pixels.
 		_h = sp_img_ImgBg.rectTransform.rect.height * thisCanvas.scaleFactor;
 
-		SetInsetsClicked((int)_h, 0, _plusbotton, 0);
+		SetInsetsClicked((int)(_h * sV), 0, (int)(_plusbotton * sV), 0);
 		
 		_webView.Show(false, UniWebViewTransitionEdge.None, 0.4f, () => { CLog.Log("Show Finished."); });
 		_webView.ShowToolBar(false);
