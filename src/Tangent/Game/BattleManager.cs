@@ -429,8 +429,8 @@ namespace Tangent.Game
             int count;
             SphereCast(origin, dest, radius, out count);
 
-            // Only the first slots are filled with this cast's objects; slots past them still hold
-            // entries from earlier casts, so the array has no end marker.
+            // Only the first slots are filled with this cast's objects; slots past them are set to
+            // null, so the first null marks the end.
             int index = 0;
             for (int i = 0; i < count; i++)
             {
@@ -440,6 +440,8 @@ namespace Tangent.Game
                     m_hitObjects[index++] = io;
                 }
             }
+
+            System.Array.Clear(m_hitObjects, index, m_hitObjects.Length - index);
 
             return m_hitObjects;
         }
