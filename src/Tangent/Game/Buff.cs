@@ -482,6 +482,7 @@ namespace Tangent.Game
                 // AddRushFinn runs 2 seconds longer than its set duration.
                 if(BuffType == ItemTableMgr.Ability_Effect.AddRushFinn)
                 {
+                    excutingTime = executeTimeValue + 2f;
                     SetExecutionTime(executeTimeValue + 2f);
                 }
                 else
