@@ -41,7 +41,7 @@ namespace Tangent.Game {
         {
             base.Stop();
             // The tween is paused, not killed.
-            m_tweener.Pause();
+            if (m_tweener != null) m_tweener.Pause();
         }
 
         protected override void UpdateLocomotion() {
