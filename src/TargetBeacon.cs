@@ -23,6 +23,7 @@ public class TargetBeacon : IGOAction
         // The owner must be an ATInGameObject, or this cast throws.
         m_ato = (ATInGameObject)GetOwner();
 
+        m_pos = m_ato.GetPosition();
         m_ato.SetPosition(m_pos);
 
         // The crosshair is made only once and kept on reinit; its scale is still set to the
