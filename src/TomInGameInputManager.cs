@@ -74,6 +74,14 @@ public class TomInGameInputManager : MonoBehaviour, IListener
         ListenerManager.instance.AddListener(this);
     }
 
+    void OnDestroy()
+    {
+        if (ListenerManager.instance != null)
+        {
+            ListenerManager.instance.DetachListener(this);
+        }
+    }
+
     void Update()
     {
         if (InGameManager.Instance.isPlaying == false)
