@@ -66,7 +66,7 @@ public class JakeParameter : TomRunnerController.Parameter
             TomInGameCamera.Instance.SetDefaultView(0.5f);
             for (int i = 0; i < listMonster.Count; i++)
             {
-                if (!listMonster[i].IsDead())
+                if (listMonster[i] != null && !listMonster[i].IsDead())
                 {
                     // The position may be tied to the zero vector, which would cause issues
                     Vector3 targetPos = new Vector3(DynamicPlatform.widthPerLine * UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(1f, 3f), UnityEngine.Random.Range(8f, 20f)) * 5f;
