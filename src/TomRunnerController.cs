@@ -1131,11 +1131,12 @@ public class TomRunnerController : ATCharacter
 	public void SetInvincibleTime(float duration)
 	{
 		// A longer duration replaces what is left of the current one; a shorter one is ignored.
-		// SetInvincible(false) makes the next update restart the timing from 0.
+		// Resetting the elapsed time makes the next update restart the timing from 0.
 		float val = Mathf.Max(0f, this.invincibleDuration - this.invincibleTime);
 		if (val < duration)
 		{
 			this.SetInvincible(false);
+			this.invincibleTime = 0f;
 			this.invincibleDuration = duration;
 		}
 	}
@@ -1146,6 +1147,7 @@ public class TomRunnerController : ATCharacter
 		if (val < duration)
 		{
 			this.SetBumpInvincible(false);
+			this.bumpInvincibleTime = 0f;
 			this.bumpInvincibleDuration = duration;
 		}
 	}
