@@ -143,6 +143,7 @@ public class TutorialMgr : MonoSingleton<TutorialMgr>, IListener
 			{
 				_curQuestId = nextQuestId;
 				_curStep = 1;
+				LastServerAccept = false;
 
                 GetTutorialInfo();
 				GAHelper.GALogEvent(GAHelper.GAEventCategory.Tutorial, "Start", string.Empty ,nextQuestId);
@@ -263,8 +264,8 @@ public class TutorialMgr : MonoSingleton<TutorialMgr>, IListener
 		
 		if( _tutorialInfo.IsLast )
 		{
-			// LastServerAccept is never reset here, so only one completion request is ever sent
-			// from this manager.
+			// LastServerAccept is reset only when a new quest starts, so one completion request is
+			// sent per quest.
 			if (!LastServerAccept)
 			{
 				LastServerAccept = true;
