@@ -374,9 +374,9 @@ public class UIBuilderOutGame : UIBuilder, IListener
 	{
 		PlayerDataMgr.instance.CheckLogin(platformId, (Packet p, bool success) =>
 		{
-			// FailedOfflineLogin is only called when success is true, so its failure branch cannot
-			// run from here.
-			if(success && !FailedOfflineLogin(success))
+			// FailedOfflineLogin is checked first so a failed offline login shows its popup and
+			// runs login again.
+			if(!FailedOfflineLogin(success) && success)
 			{
 				LoginInfo loginData = p as LoginInfo;
 
@@ -416,7 +416,7 @@ public class UIBuilderOutGame : UIBuilder, IListener
 	{
 		PlayerDataMgr.instance.LoginWithKakao(mainplatformId, platformId, (Packet p, bool success) =>
 		{
-			if(success && !FailedOfflineLogin(success))
+			if(!FailedOfflineLogin(success) && success)
 			{
 				onCompleteLogin();
 			}
@@ -440,12 +440,8 @@ public class UIBuilderOutGame : UIBuilder, IListener
 		{
 			PlayerData.instance.UpdateFaceBooKFriendList((success) =>
 			{
-				// If the friend list update fails, onCompleteLogin is never called and loading
-				// stays at DoingLogin.
-				if(success)
-				{
-					onCompleteLogin();
-				}
+				// If the friend list update fails, login still completes without the friend list.
+				onCompleteLogin();
 			});
 		}
 
