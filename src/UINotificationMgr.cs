@@ -277,9 +277,8 @@ public class UINotificationMgr : MonoBehaviour
 
         if (m_ShopGachTime != null)
         {
-            // A free draw table with zero or one entry turns the shop badge on without checking
-            // any cool time.
-            if (m_ShopGachTime.Count <= 1)
+            // An empty free draw table turns the shop badge on without checking any cool time.
+            if (m_ShopGachTime.Count == 0)
             {
                 AlarmOn = true;
             }
