@@ -324,6 +324,13 @@ public class UserBehaviorMgr : MonoSingleton< UserBehaviorMgr >
 		for(int j = 0; j < pendinglist.Count; j++)
 		{
 			UserBehavior userbehavior = pendinglist[j];
+			// An event quest's flag and UID are held only in the current record for its quest, so that
+			// record, if one is held, is checked and copied instead of the table's.
+			UserBehavior current = GetUserBehaviorData(userbehavior.m_QuestId);
+			if(current != null)
+			{
+				userbehavior = current;
+			}
 
 			// UserBehavior.m_BehaviorType를 기준으로 조건/내용 파악
 			// 같은 조건 dictionary는 정보를 갖고 UserBehavior 업데이트에 필요한 정보를 가져옴
@@ -359,7 +366,10 @@ public class UserBehaviorMgr : MonoSingleton< UserBehaviorMgr >
 						// Each entry is a fresh object holding only this call's amount, keyed by
 						// quest, so the table records in m_listUserBehavior are never changed
 						// here.
-						updatedata.Add(new UserBehavior(type, userbehavior.m_QuestId, id, number));
+						UserBehavior newUpdate = new UserBehavior(type, userbehavior.m_QuestId, id, number);
+						newUpdate.m_bEvent = userbehavior.m_bEvent;
+						newUpdate.m_eventUID = userbehavior.m_eventUID;
+						updatedata.Add(newUpdate);
 					}
 					else
 					{
