@@ -26,6 +26,13 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheSecondTermsButtonLoadsItsOwnPage()
+        {
+            string output = Kakao("wait 10;tap sp_btn_InfomationAgreement;wait 1;tap Button_Close;wait 1;tap sp_btn_AccessTerm;wait 1");
+            Assert.Matches("UniWebView: load http://127.0.0.1:[0-9]+/kakao/accessterm", output);
+        }
+
+        [Fact]
         public void TheKakaoButtonLogsInToTheLobbyAndTheNextStartLogsInByItself()
         {
             string output = Kakao(Login + "show|wait 10;show");
