@@ -110,5 +110,19 @@ namespace Game.Tests
             EngineLoop.Run(2.5f);
             Assert.Equal("2", count.sp_txt_Count.text);
         }
+
+        [Fact]
+        public void TheFirstSceneBuiltAgainAfterARestartUsesItsOwnUIBuilders()
+        {
+            MethodInfo buildScene = typeof(Program).GetMethod("BuildScene", BindingFlags.NonPublic | BindingFlags.Static);
+            InProcess.Fresh();
+            buildScene.Invoke(null, new object[] { "OutGameScene" });
+            EngineLoop.Run(1);
+            InProcess.Fresh();
+            buildScene.Invoke(null, new object[] { "OutGameScene" });
+            EngineLoop.Run(30);
+            Assert.Same(GameObject.Find("UIBuilder").GetComponent<UIBuilderOutGame>(), UIBuilderMgr.GetUIBuilder("UIBuilderOutGame"));
+            Assert.Equal("StageLobby", MonoSingleton<StageMgr>.instance.CurStageName);
+        }
     }
 }
