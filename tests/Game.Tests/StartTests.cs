@@ -1,3 +1,4 @@
+using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -30,6 +31,16 @@ namespace Game.Tests
             Assert.DoesNotContain("StageInGame is actvied", second);
             Assert.Contains("stage: StageLobby", second);
             Assert.Contains("sp_txt_coin: 5,000", second);
+        }
+
+        [Fact]
+        public void AnOfflineSaveThatCannotBeReadIsResetAfterItsPopupAndTheNewPlayerStarts()
+        {
+            string dir = Start.NewDataDir();
+            File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"Offline_CharacterList\":\"AAAAAAAA\"}");
+            string output = Start.Run(dir, "wait 10;show;tap Button_OK;wait 10");
+            Assert.Contains("sp_txt_text: The saved offline data could not be read. It will be reset.", output);
+            Assert.Contains("StageInGame is actvied", output);
         }
 
         [Fact]
