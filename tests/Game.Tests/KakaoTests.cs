@@ -26,6 +26,13 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheSecondTermsButtonLoadsItsOwnPage()
+        {
+            string output = Kakao("wait 10;tap sp_btn_InfomationAgreement;wait 1;tap Button_Close;wait 1;tap sp_btn_AccessTerm;wait 1");
+            Assert.Matches("UniWebView: load http://127.0.0.1:[0-9]+/kakao/accessterm", output);
+        }
+
+        [Fact]
         public void TheKakaoButtonLogsInToTheLobbyAndTheNextStartLogsInByItself()
         {
             string output = Kakao(Login + "show|wait 10;show");
@@ -42,7 +49,7 @@ namespace Game.Tests
                 + "tap sp_btn_Select;wait 1;tap sp_btn_SendBtn;wait 1;show;tap sp_btn_Confirm;wait 2");
             Assert.Contains("popups: StageRankingBoast", output);
             Assert.Contains("sp_txt_Name: Nightowl", output);
-            Assert.Contains("sp_txt_MainInfo: Main Info Boast Pinky", output);
+            Assert.Contains("sp_txt_MainInfo: Main Info Boast Nightowl", output);
             Assert.Contains("POST /friend/SendKaKaoGameMessage", output);
             Assert.Contains("POST /kakao/v1/api/talk/message/send", output);
             Assert.Contains("StageToast popup is opened", output);
