@@ -1,4 +1,4 @@
-// Table ids of the older InAppPurchaseTableMgr.cs (kept out of the build); the same number as DataGID.GameDataGID.InAppPurchase.
+// Table ids of the older InAppPurchaseTableMgr.SingleSheet.cs (kept out of the build); the same number as DataGID.GameDataGID.InAppPurchase.
 public class Table
 {
     public static class TableGID
