@@ -6,7 +6,7 @@ public class AOSBackBtnMgr : MonoBehaviour
 {
 	private void Update()
 	{
-		if (MonoSingleton<TutorialMgr>.instance.GetCurTutorialInfo() == null && !((UnityEngine.Object)MonoSingleton<StageMgr>.instance == (UnityEngine.Object)null) && !((UnityEngine.Object)MonoSingleton<PlayerData>.instance == (UnityEngine.Object)null))
+		if (MonoSingleton<TutorialMgr>.instance.GetCurTutorialInfo() == null && !(MonoSingleton<StageMgr>.instance == null) && !(MonoSingleton<PlayerData>.instance == null))
 		{
 			HandleAOSBackBtn();
 		}

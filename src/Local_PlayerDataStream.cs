@@ -1691,8 +1691,8 @@ public class Local_PlayerDataStream : AbstractPlayerDataStream
     public override void UpdateUserData(long Coin, int Cash, int Stemina, OnResult resultFunc)
     {
         ItemIncreaseWhileDataStream(0, ITEMINFO_DB.IID_COIN, (int)Coin);
-        ItemIncreaseWhileDataStream(0, ITEMINFO_DB.IID_CASH, (int)Cash);
-        ItemIncreaseWhileDataStream(0, ITEMINFO_DB.IID_STAMINA, (int)Stemina);
+        ItemIncreaseWhileDataStream(0, ITEMINFO_DB.IID_CASH, Cash);
+        ItemIncreaseWhileDataStream(0, ITEMINFO_DB.IID_STAMINA, Stemina);
 
         SaveCommonData(resultFunc);
     }

@@ -270,7 +270,7 @@ public class PlatformHelper : MonoBehaviour
                 kakao_remaining_group_msg_count = int.Parse(getData["remaining_group_msg_count"].ToString());
 
                 JsonData elements = getData["properties"];
-                KakaoUserProperties infos = JsonMapper.ToObject<KakaoUserProperties>(elements.ToJson() as string);
+                KakaoUserProperties infos = JsonMapper.ToObject<KakaoUserProperties>(elements.ToJson());
                 // msg_blocked is compared as the string "true". Any other value, including a different
                 // casing, counts as not blocked.
                 kakao_msg_blocked = (infos.msg_blocked == "true") ? true : false;
@@ -360,7 +360,7 @@ public class PlatformHelper : MonoBehaviour
                 }
 
                 JsonData elements = getData["elements"];
-                KakaoFriendInfo[] infos = JsonMapper.ToObject<KakaoFriendInfo[]>(elements.ToJson() as string);
+                KakaoFriendInfo[] infos = JsonMapper.ToObject<KakaoFriendInfo[]>(elements.ToJson());
                 if (infos.Length > 0)
                 {
                     // An empty page does not sync, so the player's existing friend data is left as
@@ -398,7 +398,7 @@ public class PlatformHelper : MonoBehaviour
             JsonData elements = getData["elements"];
             // The parsed list is not passed anywhere. Only success or failure reaches the
             // callback.
-            KakaoFriendInfo[] infos = JsonMapper.ToObject<KakaoFriendInfo[]>(elements.ToJson() as string);
+            KakaoFriendInfo[] infos = JsonMapper.ToObject<KakaoFriendInfo[]>(elements.ToJson());
 
             if (callback != null)
                 callback(true);

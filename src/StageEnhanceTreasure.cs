@@ -429,7 +429,7 @@ public class StageEnhanceTreasure : RennoTro.Stage {
 			}
 		}, false);
 
-		RennoTro.MonoSingleton<UserBehaviorMgr>.instance.OnOutGameUserBehavior(QuestTableMgr.PostconditionType.EnhanceCount_Treasures, (long)1, TreasureItemData.ItemId, string.Empty, false);
+		RennoTro.MonoSingleton<UserBehaviorMgr>.instance.OnOutGameUserBehavior(QuestTableMgr.PostconditionType.EnhanceCount_Treasures, 1, TreasureItemData.ItemId, string.Empty, false);
 		// A great success also counts toward the cash-enhance quest counter.
 		if (upgrade.isGreatSuccess == 1)
 		{

@@ -82,7 +82,7 @@ public class StageMedalShop : Stage
             case "Button_Refresh":
                 // The check reads the player's Cash balance against the configured refresh price,
                 // and shows its own go-to-shop prompt when the balance is short.
-                if (CheckingDeficientMedal((int)MonoSingleton<ConfigTableMgr>.instance.GetConfigData("NeedCashForRefreshingMedalShop")))
+                if (CheckingDeficientMedal(MonoSingleton<ConfigTableMgr>.instance.GetConfigData("NeedCashForRefreshingMedalShop")))
                 {
                     MonoSingleton<StageMgr>.instance.OpenPopup("StageBasicPopup", UTIL.Hash("Type", "TwoBtn", "Text", LocalizationMgr.GetMessage(50018)), (str) =>
                     {

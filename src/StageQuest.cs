@@ -853,7 +853,7 @@ public class StageQuest : Stage, IListener
         SetAlarm(PlayerData.QuestType.MAX, false);
 
         bool _isSearched = false;
-        for (PlayerData.QuestType _Type = (PlayerData.QuestType)(PlayerData.QuestType.FaceBookLogin); _Type >= 0; --_Type)
+        for (PlayerData.QuestType _Type = PlayerData.QuestType.FaceBookLogin; _Type >= 0; --_Type)
         {
             List<PlayerData.UserQuest> _QuestList = MonoSingleton<PlayerData>.instance.GetUserQuestListByType(_Type);
 

@@ -125,7 +125,7 @@ public class StageSetTreasure : Stage
      
 	public override void init()
 	{
-        StageLobby.instance.SetTitleFont((Text)sp_txt_Title);
+        StageLobby.instance.SetTitleFont(sp_txt_Title);
 
         instance = this;
 

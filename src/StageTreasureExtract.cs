@@ -92,7 +92,7 @@ public class StageTreasureExtract : RennoTro.Stage
         // The cost shown is the extract item count for this treasure, not a price, so it has no
         // thousands formatting.
         sp_txt_Cost.text = StageSetTreasure.instance.GetExtractItemNumber( m_Iteminfo.ItemId ).ToString();
-        ((StageLobby)StageLobby.instance).SetIcon_ItemIconColorSet_Handler((int)item.Grade, sp_img_Frame, sp_txt_Name);
+        StageLobby.instance.SetIcon_ItemIconColorSet_Handler((int)item.Grade, sp_img_Frame, sp_txt_Name);
         // Any nonzero IsEvolve counts as evolved and picks the evolved icon and name.
         if (m_Iteminfo.IsEvolve != 0)
         {

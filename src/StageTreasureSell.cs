@@ -85,7 +85,7 @@ public class StageTreasureSell : RennoTro.Stage
         ItemInfo item = RennoTro.MonoSingleton<ItemTableMgr>.instance.GetItemData(m_Iteminfo.ItemId);
         // Shows the price with thousands separators, for example 12345 becomes "12,345".
         sp_txt_Cost.text = string.Format("{0:#,##0}", item.SalePrices);
-        ((StageLobby)StageLobby.instance).SetIcon_ItemIconColorSet_Handler((int)item.Grade, sp_img_Frame, sp_txt_Name);
+        StageLobby.instance.SetIcon_ItemIconColorSet_Handler((int)item.Grade, sp_img_Frame, sp_txt_Name);
         if (m_Iteminfo.IsEvolve != 0)
         {
             sp_img_Icon.sprite = RennoTro.MonoSingleton<RennoTro.DataMgr>.instance.GetSprite(item.EvloveIcon);

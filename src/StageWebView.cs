@@ -90,9 +90,9 @@ public class StageWebView : RennoTro.Stage, RennoTro.IListener
 				
 				// The review URL is used only at player level 3 or above and when a URL exists;
 				// otherwise the default URL stays.
-				if(MonoSingleton<PlayerData>.instance.PlayerLevel >= 3 && ((StageLobby)StageLobby.instance).GetReVeiwURL().Count>0)
+				if(MonoSingleton<PlayerData>.instance.PlayerLevel >= 3 && StageLobby.instance.GetReVeiwURL().Count>0)
 				{
-					url = ((StageLobby)StageLobby.instance).GetReVeiwURL()[0];
+					url = StageLobby.instance.GetReVeiwURL()[0];
 				}
 				
 				sp_img_TodayOff.transform.parent.gameObject.SetActive(false);

@@ -1911,7 +1911,7 @@ public class TomRunnerController : ATCharacter
 			}
 			else
 			{
-				this.magnetRange = (float)base.GetBuff(ItemTableMgr.Ability_Effect.Magnet, 0).GetMainValue();
+				this.magnetRange = base.GetBuff(ItemTableMgr.Ability_Effect.Magnet, 0).GetMainValue();
 			}
 			if (this.magnetRange < 1f)
 			{
