@@ -56,7 +56,7 @@ public class AttendanceRewardTableMgr : MonoSingleton<AttendanceRewardTableMgr>,
 		LoadDataMgr.instance.AddToILoadDataList( DataGID.GameDataGID.AttendanceReward, this );
 		// Marks this table as pending so that LoadDataMgr waits for the callback below.
 		LoadDataMgr.instance.m_DocsLoadComplete[ DataGID.GameDataGID.AttendanceReward.ToString() ] = false; //set docs EOF flag.
-		WWWData.RequestReadFromGoogleDrive( 112512573, (WWWData docs) => {
+		WWWData.RequestReadFromGoogleDrive( (int)DataGID.GameDataGID.AttendanceReward, (WWWData docs) => {
 			AttendanceRewardCSV[] recordList =  GameDefine.IsTableEncodedAsJson
 											? TangentFramework.Utils.GetInstance_Docs< AttendanceRewardCSV[] >( docs.dataString )
 											: TangentFramework.Utils.GetInstance_Docs< AttendanceRewardCSV[] >( docs.Lines );

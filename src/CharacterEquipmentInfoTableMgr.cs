@@ -53,7 +53,7 @@ public class CharacterEquipmentInfoTableMgr : MonoSingleton<CharacterEquipmentIn
 		// Please register the instance to the array of the iContentLoder of LoadDataMgr to start the DataLoad of WebRequest.
 		LoadDataMgr.instance.AddToILoadDataList( DataGID.GameDataGID.CharacterEquipmentInfo, this );
 		LoadDataMgr.instance.m_DocsLoadComplete[ DataGID.GameDataGID.CharacterEquipmentInfo.ToString() ] = false; //set docs EOF flag.
-		WWWData.RequestReadFromGoogleDrive( 1715224716, (WWWData docs) => {
+		WWWData.RequestReadFromGoogleDrive( (int)DataGID.GameDataGID.CharacterEquipmentInfo, (WWWData docs) => {
 			CharacterEquipmentCSV[] recordList =  GameDefine.IsTableEncodedAsJson
 											? TangentFramework.Utils.GetInstance_Docs< CharacterEquipmentCSV[] >( docs.dataString )
 											: TangentFramework.Utils.GetInstance_Docs< CharacterEquipmentCSV[] >( docs.Lines );

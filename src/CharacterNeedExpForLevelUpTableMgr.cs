@@ -29,7 +29,7 @@ public class CharacterNeedExpForLevelUpTableMgr : MonoSingleton<CharacterNeedExp
 		// Please register the instance to the array of the iContentLoder of LoadDataMgr to start the DataLoad of WebRequest.
 		LoadDataMgr.instance.AddToILoadDataList( DataGID.GameDataGID.CharacterNeedExpForLevelUp, this );
 		LoadDataMgr.instance.m_DocsLoadComplete[ DataGID.GameDataGID.CharacterNeedExpForLevelUp.ToString() ] = false; //set docs EOF flag.
-		WWWData.RequestReadFromGoogleDrive( 1042720395, (WWWData docs) => {
+		WWWData.RequestReadFromGoogleDrive( (int)DataGID.GameDataGID.CharacterNeedExpForLevelUp, (WWWData docs) => {
 			CharacterNeedExpForLevelUpInfo[] recordList =  GameDefine.IsTableEncodedAsJson
 											? TangentFramework.Utils.GetInstance_Docs< CharacterNeedExpForLevelUpInfo[] >( docs.dataString )
 											: TangentFramework.Utils.GetInstance_Docs< CharacterNeedExpForLevelUpInfo[] >( docs.Lines );

@@ -35,7 +35,7 @@ public class CharacterSoundTableMgr : MonoSingleton<CharacterSoundTableMgr>, ILo
     // Please register the instance to the array of the iContentLoder of LoadDataMgr to start the DataLoad of WebRequest.
     LoadDataMgr.instance.AddToILoadDataList( DataGID.GameDataGID.CharacterSound, this );
     LoadDataMgr.instance.m_DocsLoadComplete[ DataGID.GameDataGID.CharacterSound.ToString() ] = false; //set docs EOF flag.
-    WWWData.RequestReadFromGoogleDrive( 555658209, ( WWWData docs ) =>
+    WWWData.RequestReadFromGoogleDrive( (int)DataGID.GameDataGID.CharacterSound, ( WWWData docs ) =>
     {
       CharacterSoundCSV[] recordList = GameDefine.IsTableEncodedAsJson
                       ? TangentFramework.Utils.GetInstance_Docs<CharacterSoundCSV[]>( docs.dataString )

@@ -27,7 +27,7 @@ public class ConfigTableMgr : MonoSingleton<ConfigTableMgr>, ILoadData
 		LoadDataMgr.instance.AddToILoadDataList( DataGID.GameDataGID.Config, this );
 		LoadDataMgr.instance.m_DocsLoadComplete[ DataGID.GameDataGID.Config.ToString() ] = false; //set docs EOF flag.
 		// Sheet 0 is requested, unlike the other tables' ids.
-		WWWData.RequestReadFromGoogleDrive( 0, (WWWData docs) => {
+		WWWData.RequestReadFromGoogleDrive( (int)DataGID.GameDataGID.Config, (WWWData docs) => {
 			ConfigInfo[] recordList =  GameDefine.IsTableEncodedAsJson
 											? TangentFramework.Utils.GetInstance_Docs< ConfigInfo[] >( docs.dataString )
 											: TangentFramework.Utils.GetInstance_Docs< ConfigInfo[] >( docs.Lines );

@@ -28,7 +28,7 @@ public class DailyQuestTableMgr : MonoSingleton<DailyQuestTableMgr>, ILoadData
 		// Please register the instance to the array of the iContentLoder of LoadDataMgr to start the DataLoad of WebRequest.
 		LoadDataMgr.instance.AddToILoadDataList( DataGID.GameDataGID.DailyQuest, this );
 		LoadDataMgr.instance.m_DocsLoadComplete[ DataGID.GameDataGID.DailyQuest.ToString() ] = false; //set docs EOF flag.
-		WWWData.RequestReadFromGoogleDrive( 604502881, (WWWData docs) => {
+		WWWData.RequestReadFromGoogleDrive( (int)DataGID.GameDataGID.DailyQuest, (WWWData docs) => {
 			DailyQuestCSV[] recordList =  GameDefine.IsTableEncodedAsJson
 											? TangentFramework.Utils.GetInstance_Docs< DailyQuestCSV[] >( docs.dataString )
 											: TangentFramework.Utils.GetInstance_Docs< DailyQuestCSV[] >( docs.Lines );

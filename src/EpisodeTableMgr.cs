@@ -34,7 +34,7 @@ public class EpisodeTableMgr : RennoTro.MonoSingleton<EpisodeTableMgr>, ILoadDat
         LoadDataMgr.instance.AddToILoadDataList(DataGID.GameDataGID.EpisodeStage, this);
         LoadDataMgr.instance.m_DocsLoadComplete[DataGID.GameDataGID.EpisodeStage.ToString()] = false;
 
-        WWWData.RequestReadFromGoogleDrive(173680412,
+        WWWData.RequestReadFromGoogleDrive((int)DataGID.GameDataGID.Episode,
             (docs) =>
             {
                 EpisodeCSV[] infos = GameDefine.IsTableEncodedAsJson ? Utils.GetInstance_Docs<EpisodeCSV[]>(docs.dataString) : Utils.GetInstance_Docs<EpisodeCSV[]>(docs.Lines);
@@ -55,7 +55,7 @@ public class EpisodeTableMgr : RennoTro.MonoSingleton<EpisodeTableMgr>, ILoadDat
                 }
             });
 
-        WWWData.RequestReadFromGoogleDrive(2053436621,
+        WWWData.RequestReadFromGoogleDrive((int)DataGID.GameDataGID.EpisodeStage,
             (docs) =>
             {
                 EpisodeStageCSV[] infos = GameDefine.IsTableEncodedAsJson ? Utils.GetInstance_Docs<EpisodeStageCSV[]>(docs.dataString) : Utils.GetInstance_Docs<EpisodeStageCSV[]>(docs.Lines);

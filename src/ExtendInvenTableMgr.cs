@@ -31,7 +31,7 @@ public class ExtendInvenTableMgr : RennoTro.MonoSingleton<ExtendInvenTableMgr>, 
         LoadDataMgr.instance.AddToILoadDataList(DataGID.GameDataGID.ExtendInven, this);
         LoadDataMgr.instance.m_DocsLoadComplete[DataGID.GameDataGID.ExtendInven.ToString()] = false;
 
-        WWWData.RequestReadFromGoogleDrive(350562219,
+        WWWData.RequestReadFromGoogleDrive((int)DataGID.GameDataGID.ExtendInven,
             (docs) =>
             {
                 ExtendInvenCSV[] infos = GameDefine.IsTableEncodedAsJson ? Utils.GetInstance_Docs<ExtendInvenCSV[]>(docs.dataString) : Utils.GetInstance_Docs<ExtendInvenCSV[]>(docs.Lines);

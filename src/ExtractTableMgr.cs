@@ -31,7 +31,7 @@ public class ExtractTableMgr : RennoTro.MonoSingleton<ExtractTableMgr>, ILoadDat
         // registers this manager.
         LoadDataMgr.instance.m_DocsLoadComplete[DataGID.GameDataGID.ExtractNumber.ToString()] = false;
 
-        WWWData.RequestReadFromGoogleDrive(1833858157,
+        WWWData.RequestReadFromGoogleDrive((int)DataGID.GameDataGID.Extract,
             (docs) =>
             {
                 ExtractInfo[] infos = GameDefine.IsTableEncodedAsJson ? Utils.GetInstance_Docs<ExtractInfo[]>(docs.dataString) : Utils.GetInstance_Docs<ExtractInfo[]>(docs.Lines);
@@ -45,7 +45,7 @@ public class ExtractTableMgr : RennoTro.MonoSingleton<ExtractTableMgr>, ILoadDat
                 }
             });
 
-        WWWData.RequestReadFromGoogleDrive(482002499,
+        WWWData.RequestReadFromGoogleDrive((int)DataGID.GameDataGID.ExtractNumber,
             (docs) =>
             {
                 ExtractNumberInfo[] infos = GameDefine.IsTableEncodedAsJson ? Utils.GetInstance_Docs<ExtractNumberInfo[]>(docs.dataString) : Utils.GetInstance_Docs<ExtractNumberInfo[]>(docs.Lines);

@@ -36,7 +36,7 @@ public class GachaTableMgr : RennoTro.MonoSingleton<GachaTableMgr>, ILoadData
         //GachaItem
         LoadDataMgr.instance.m_DocsLoadComplete[DataGID.GameDataGID.GachaItem.ToString()] = false;
 
-        WWWData.RequestReadFromGoogleDrive(1251240851,
+        WWWData.RequestReadFromGoogleDrive((int)DataGID.GameDataGID.Gacha,
             (docs) =>
             {
                 GachaCSV[] infos = GameDefine.IsTableEncodedAsJson ? Utils.GetInstance_Docs<GachaCSV[]>(docs.dataString) : Utils.GetInstance_Docs<GachaCSV[]>(docs.Lines);
@@ -55,7 +55,7 @@ public class GachaTableMgr : RennoTro.MonoSingleton<GachaTableMgr>, ILoadData
                 }
             });
 
-        WWWData.RequestReadFromGoogleDrive(1689274872,
+        WWWData.RequestReadFromGoogleDrive((int)DataGID.GameDataGID.GachaItem,
             (docs) =>
             {
                 GachaItemInfo[] infos = GameDefine.IsTableEncodedAsJson ? Utils.GetInstance_Docs<GachaItemInfo[]>(docs.dataString) : Utils.GetInstance_Docs<GachaItemInfo[]>(docs.Lines);

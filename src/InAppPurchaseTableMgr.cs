@@ -63,7 +63,7 @@ public class InAppPurchaseTableMgr : MonoSingleton<InAppPurchaseTableMgr>, ILoad
 		LoadDataMgr.instance.m_DocsLoadComplete[DataGID.GameDataGID.InAppPurchase.ToString()] = false;
 		// The completion flag is set to false before the request so the loader waits until the
 		// callback below sets it back to true.
-		WWWData.RequestReadFromGoogleDrive(412188311, delegate (WWWData docs)
+		WWWData.RequestReadFromGoogleDrive((int)DataGID.GameDataGID.InAppPurchase, delegate (WWWData docs)
 		{
             InAppPurchaseCSV[] _InAppPurchaseCSVs = GameDefine.IsTableEncodedAsJson ? Utils.GetInstance_Docs<InAppPurchaseCSV[]>(docs.dataString) : Utils.GetInstance_Docs<InAppPurchaseCSV[]>(docs.Lines);
             // An empty sheet leaves the previous table untouched, which is null if nothing was

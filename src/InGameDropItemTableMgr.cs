@@ -76,7 +76,7 @@ public class InGameDropItemTableMgr : MonoSingleton<InGameDropItemTableMgr>, ILo
 	{
 		LoadDataMgr.instance.AddToILoadDataList(DataGID.GameDataGID.InGameDropItem, this);
 		LoadDataMgr.instance.m_DocsLoadComplete[DataGID.GameDataGID.InGameDropItem.ToString()] = false;
-		WWWData.RequestReadFromGoogleDrive(1775114496, delegate (WWWData docs)
+		WWWData.RequestReadFromGoogleDrive((int)DataGID.GameDataGID.InGameDropItem, delegate (WWWData docs)
 		{
             InGameDropItemCSV[] _InGameDropItemCSVs = GameDefine.IsTableEncodedAsJson ? Utils.GetInstance_Docs<InGameDropItemCSV[]>(docs.dataString) : Utils.GetInstance_Docs<InGameDropItemCSV[]>(docs.Lines);
             if (_InGameDropItemCSVs.Length > 0)

@@ -68,7 +68,7 @@ public class InGameRandomItemTableMgr : MonoSingleton<InGameRandomItemTableMgr>,
 	{
 		LoadDataMgr.instance.AddToILoadDataList(DataGID.GameDataGID.InGameRandomItem, this);
 		LoadDataMgr.instance.m_DocsLoadComplete[DataGID.GameDataGID.InGameRandomItem.ToString()] = false;
-		WWWData.RequestReadFromGoogleDrive(1781555716, delegate (WWWData docs)
+		WWWData.RequestReadFromGoogleDrive((int)DataGID.GameDataGID.InGameRandomItem, delegate (WWWData docs)
 		{
             InGameRandomItemCSV[] _InGameRandomItemCSVs = GameDefine.IsTableEncodedAsJson ? Utils.GetInstance_Docs<InGameRandomItemCSV[]>(docs.dataString) : Utils.GetInstance_Docs<InGameRandomItemCSV[]>(docs.Lines);
             if (_InGameRandomItemCSVs.Length > 0)

@@ -77,7 +77,7 @@ public class InGameSettingTableMgr : MonoSingleton<InGameSettingTableMgr>, ILoad
 	{
 		LoadDataMgr.instance.AddToILoadDataList(DataGID.GameDataGID.Setting, this);
 		LoadDataMgr.instance.m_DocsLoadComplete[DataGID.GameDataGID.Setting.ToString()] = false;
-		WWWData.RequestReadFromGoogleDrive(1182850358, delegate (WWWData docs)
+		WWWData.RequestReadFromGoogleDrive((int)DataGID.GameDataGID.Setting, delegate (WWWData docs)
 		{
             InGameSettingInfo[] _InGameSettingCSVs = GameDefine.IsTableEncodedAsJson ? Utils.GetInstance_Docs<InGameSettingInfo[]>(docs.dataString) : Utils.GetInstance_Docs<InGameSettingInfo[]>(docs.Lines);
             if (_InGameSettingCSVs.Length > 0)

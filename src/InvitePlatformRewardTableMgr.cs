@@ -27,7 +27,7 @@ public class InvitePlatformRewardTableMgr : MonoSingleton<InvitePlatformRewardTa
 	{
 		LoadDataMgr.instance.AddToILoadDataList(DataGID.GameDataGID.InvitePlatformReward, this);
 		LoadDataMgr.instance.m_DocsLoadComplete[DataGID.GameDataGID.InvitePlatformReward.ToString()] = false;
-		WWWData.RequestReadFromGoogleDrive(1489417010, delegate(WWWData docs)
+		WWWData.RequestReadFromGoogleDrive((int)DataGID.GameDataGID.InvitePlatformReward, delegate(WWWData docs)
 		{
             InvitePlatformRewardInfo[] _InvitePlatformRewardCSVs = GameDefine.IsTableEncodedAsJson ? Utils.GetInstance_Docs<InvitePlatformRewardInfo[]>(docs.dataString) : Utils.GetInstance_Docs<InvitePlatformRewardInfo[]>(docs.Lines);
             if (_InvitePlatformRewardCSVs.Length > 0)

@@ -168,7 +168,7 @@ public class LocalizationMgr : MonoSingleton<LocalizationMgr>, ILoadData
 		// Marked incomplete before the request and set to complete in its callback.
 		LoadDataMgr.instance.m_DocsLoadComplete [DataGID.GameDataGID.Localization.ToString ()] = false;
 
-        WWWData.RequestReadFromGoogleDrive(1005201319, www =>
+        WWWData.RequestReadFromGoogleDrive((int)DataGID.GameDataGID.Localization, www =>
         {
             Localization[] tableData = GameDefine.IsTableEncodedAsJson ? Utils.GetInstance_Docs<Localization[]>(www.dataString) : Utils.GetInstance_Docs<Localization[]>(www.Lines);
             // An empty table leaves the previous entries in place.

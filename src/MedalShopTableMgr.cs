@@ -44,7 +44,7 @@ public class MedalShopTableMgr : MonoSingleton<MedalShopTableMgr>, ILoadData {
 		// Flagged false before the request so the loader waits until the callback sets it true.
 		LoadDataMgr.instance.m_DocsLoadComplete[GameDataGID.MedalShop.ToString()] = false;
 
-		WWWData.RequestReadFromGoogleDrive(803605373, delegate(WWWData docs) {
+		WWWData.RequestReadFromGoogleDrive((int)GameDataGID.MedalShop, delegate(WWWData docs) {
 
 			MedalShopInfo[] infoArr = GameDefine.IsTableEncodedAsJson ? Utils.GetInstance_Docs<MedalShopInfo[]>(docs.dataString) : Utils.GetInstance_Docs<MedalShopInfo[]>(docs.Lines);
 

@@ -81,7 +81,7 @@ public class PlayerLevelUpInfoTableMgr : MonoSingleton<PlayerLevelUpInfoTableMgr
 		// The flag is set to false before the request so the loader sees this table as pending
 		// until the callback runs.
 		MonoSingleton<LoadDataMgr>.instance.m_DocsLoadComplete[DataGID.GameDataGID.PlayerLevelUpInfo.ToString()] = false;
-		WWWData.RequestReadFromGoogleDrive( 662563837, delegate( WWWData docs )
+		WWWData.RequestReadFromGoogleDrive( (int)DataGID.GameDataGID.PlayerLevelUpInfo, delegate( WWWData docs )
       		{
 				PlayerLevelUpInfoCSV[] data;
 				if( GameDefine.IsTableEncodedAsJson )

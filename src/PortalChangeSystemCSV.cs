@@ -67,7 +67,7 @@ public class PortalChangeSystemTableMgr : MonoSingleton<PortalChangeSystemTableM
 	{
 		MonoSingleton<LoadDataMgr>.instance.AddToILoadDataList( DataGID.GameDataGID.PortalChangeSystem, this );
 		MonoSingleton<LoadDataMgr>.instance.m_DocsLoadComplete[DataGID.GameDataGID.PortalChangeSystem.ToString()] = false;
-		WWWData.RequestReadFromGoogleDrive( 903358500, delegate( WWWData docs ) 
+		WWWData.RequestReadFromGoogleDrive( (int)DataGID.GameDataGID.PortalChangeSystem, delegate( WWWData docs ) 
       		{
 				PortalChangeSystemCSV[] data;
 				if( GameDefine.IsTableEncodedAsJson )

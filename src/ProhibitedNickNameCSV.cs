@@ -28,7 +28,7 @@ public class ProhibitedNickNameTableMgr : MonoSingleton<ProhibitedNickNameTableM
 	{
 		MonoSingleton<LoadDataMgr>.instance.AddToILoadDataList( DataGID.GameDataGID.ProhibitedNickName, this );
 		MonoSingleton<LoadDataMgr>.instance.m_DocsLoadComplete[DataGID.GameDataGID.ProhibitedNickName.ToString()] = false;
-		WWWData.RequestReadFromGoogleDrive( 228298780, delegate( WWWData docs ) 
+		WWWData.RequestReadFromGoogleDrive( (int)DataGID.GameDataGID.ProhibitedNickName, delegate( WWWData docs ) 
       		{
 				ProhibitedNickNameCSV[] data;
 				if( GameDefine.IsTableEncodedAsJson )

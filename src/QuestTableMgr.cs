@@ -111,7 +111,7 @@ public class QuestTableMgr : MonoSingleton<QuestTableMgr>, ILoadData
 		// The reward sheet has its own completion flag, since the two requests may finish in
 		// either order.
 		MonoSingleton<LoadDataMgr>.instance.m_DocsLoadComplete[DataGID.GameDataGID.QuestReward.ToString()] = false;
-		WWWData.RequestReadFromGoogleDrive( 1358331556, delegate( WWWData docs ) 
+		WWWData.RequestReadFromGoogleDrive( (int)DataGID.GameDataGID.Quest, delegate( WWWData docs ) 
       		{
 				QuestCSV[] data;
 				if( GameDefine.IsTableEncodedAsJson )
@@ -143,7 +143,7 @@ public class QuestTableMgr : MonoSingleton<QuestTableMgr>, ILoadData
 					MonoSingleton<LoadDataMgr>.instance.m_DocsLoadComplete[DataGID.GameDataGID.Quest.ToString()]	= true;
 			});
 		
-		WWWData.RequestReadFromGoogleDrive( 366146626, delegate( WWWData docs ) 
+		WWWData.RequestReadFromGoogleDrive( (int)DataGID.GameDataGID.QuestReward, delegate( WWWData docs ) 
       		{
 				QuestRewardInfo[] data;
 				if( GameDefine.IsTableEncodedAsJson )

@@ -57,7 +57,7 @@ public class RankingTableMgr : RennoTro.MonoSingleton<RankingTableMgr>
             if (LoadDataMgr.instance.m_DocsLoadComplete.ContainsKey(GameDataGID.Ranking.ToString()))
                 LoadDataMgr.instance.m_DocsLoadComplete[GameDataGID.Ranking.ToString()] = true;
         };
-        WWWData.RequestReadFromGoogleDrive(1467161292,
+        WWWData.RequestReadFromGoogleDrive((int)GameDataGID.Ranking,
             newRankingDataDownloaded);
 
 
@@ -75,7 +75,7 @@ public class RankingTableMgr : RennoTro.MonoSingleton<RankingTableMgr>
             if (LoadDataMgr.instance.m_DocsLoadComplete.ContainsKey(GameDataGID.RankingReward.ToString()))
                 LoadDataMgr.instance.m_DocsLoadComplete[GameDataGID.RankingReward.ToString()] = true;
         };
-        WWWData.RequestReadFromGoogleDrive(1042247777,
+        WWWData.RequestReadFromGoogleDrive((int)GameDataGID.RankingReward,
             newRankingRewardDataDownloaded);
     }
 

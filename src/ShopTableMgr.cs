@@ -120,7 +120,7 @@ public class ShopTableMgr : RennoTro.MonoSingleton<ShopTableMgr>
             if (LoadDataMgr.instance.m_DocsLoadComplete.ContainsKey(GameDataGID.Shop.ToString()))
                 LoadDataMgr.instance.m_DocsLoadComplete[GameDataGID.Shop.ToString()] = true;
         };
-        WWWData.RequestReadFromGoogleDrive(1216664060,
+        WWWData.RequestReadFromGoogleDrive((int)GameDataGID.Shop,
             newShopDataDownloaded);
     }
 

@@ -60,7 +60,7 @@ public class SoundTableMgr : RennoTro.MonoSingleton<SoundTableMgr>
             if (LoadDataMgr.instance.m_DocsLoadComplete.ContainsKey(GameDataGID.Sound.ToString()))
                 LoadDataMgr.instance.m_DocsLoadComplete[GameDataGID.Sound.ToString()] = true;
         };
-        WWWData.RequestReadFromGoogleDrive(513953272, 
+        WWWData.RequestReadFromGoogleDrive((int)GameDataGID.Sound, 
             newSoundDataDownloaded);
     }
 

@@ -41,7 +41,7 @@ public class StringConfigTableMgr : RennoTro.MonoSingleton<StringConfigTableMgr>
             if (LoadDataMgr.instance.m_DocsLoadComplete.ContainsKey(GameDataGID.StringConfig.ToString()))
                 LoadDataMgr.instance.m_DocsLoadComplete[GameDataGID.StringConfig.ToString()] = true;
         };
-        WWWData.RequestReadFromGoogleDrive(1684941888,
+        WWWData.RequestReadFromGoogleDrive((int)GameDataGID.StringConfig,
             newStringConfigDataDownloaded);
     }
 

@@ -67,7 +67,7 @@ public class TeamEffectTableMgr : RennoTro.MonoSingleton<TeamEffectTableMgr>
             if (LoadDataMgr.instance.m_DocsLoadComplete.ContainsKey(GameDataGID.TeamEffect.ToString()))
                 LoadDataMgr.instance.m_DocsLoadComplete[GameDataGID.TeamEffect.ToString()] = true;
         };
-        WWWData.RequestReadFromGoogleDrive(264106681,
+        WWWData.RequestReadFromGoogleDrive((int)GameDataGID.TeamEffect,
             newTeamEffectDataDownloaded);
     }
 

@@ -130,7 +130,7 @@ public class TutorialTableMgr : RennoTro.MonoSingleton<TutorialTableMgr>
             if (LoadDataMgr.instance.m_DocsLoadComplete.ContainsKey(GameDataGID.Tutorial.ToString()))
                 LoadDataMgr.instance.m_DocsLoadComplete[GameDataGID.Tutorial.ToString()] = true;
         };
-        WWWData.RequestReadFromGoogleDrive(1760815019, 
+        WWWData.RequestReadFromGoogleDrive((int)GameDataGID.Tutorial, 
             newTutorialDataDownloaded);
     }
 
