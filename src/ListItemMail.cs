@@ -194,7 +194,7 @@ public class ListItemMail : RennoTro.ListItem
                 // Item id 10 adds social points. If the current points plus the gift would pass
                 // MaxSocialPoint, the player must confirm first. For example, 95 held plus 10 sent
                 // against a cap of 100 asks for confirmation.
-                if (itemData.giftList[0].ItemId == 10 && MonoSingleton<PlayerData>.instance.m_SocialPoint + itemData.giftList[0].Number > MonoSingleton<ConfigTableMgr>.instance.GetConfigData("MaxSocialPoint"))
+                if (itemData.giftList[0].ItemId == ITEMINFO_DB.IID_SOCIALPOINT && MonoSingleton<PlayerData>.instance.m_SocialPoint + itemData.giftList[0].Number > MonoSingleton<ConfigTableMgr>.instance.GetConfigData("MaxSocialPoint"))
                 {
                     SocialMaxCheck();
                 }

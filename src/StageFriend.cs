@@ -1043,7 +1043,7 @@ public class StageFriend : Stage, IListener
         {
             // The invite count is the fixed 30 minus the remaining invite count the platform
             // reports. With 22 remaining, this shows 8 invites sent.
-            num = 30 - PlatformHelper.kakao_remaining_invite_count;
+            num = PlatformHelper.kakao_max_todayinvite_count - PlatformHelper.kakao_remaining_invite_count;
         }
         else if(GameDefine.bUseFaceBook)
         {

@@ -735,7 +735,7 @@ public class StageInGame : RennoTro.Stage, RennoTro.IListener
 
     void setCharIconDistance(float pos)
     {
-        CharIcon.transform.localPosition = new Vector2(CharIcon.transform.localPosition.x, -190 + pos);
+        CharIcon.transform.localPosition = new Vector2(CharIcon.transform.localPosition.x, FirstPositionY + pos);
     }
     /// <summary>
     /// Chooses the normal or bomb bar by mode. The bomb pulse animation starts when the bomb bar

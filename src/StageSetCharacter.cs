@@ -517,13 +517,13 @@ public class StageSetCharacter : RennoTro.Stage, IListener
                 this.sp_img_CharacterPiece.transform.gameObject.SetActive(false);
                 this.sp_obj_BuyCoin.SetActive(true);
                 this.sp_txt_PriceText.text = string.Format("{0:#,##0}", info.CoinPricesApplyEventFactor);
-                MaterialName = MonoSingleton<ItemTableMgr>.instance.GetItemData(1).Name;
+                MaterialName = MonoSingleton<ItemTableMgr>.instance.GetItemData(ITEMINFO_DB.IID_COIN).Name;
             }
         }
         else if (this.sp_obj_BuyNowBtn == btn)
         {
             this.sp_txt_BuyNowPriceText.text = string.Format("{0:#,##0}", info.CashPrices);
-            MaterialName = MonoSingleton<ItemTableMgr>.instance.GetItemData(2).Name;
+            MaterialName = MonoSingleton<ItemTableMgr>.instance.GetItemData(ITEMINFO_DB.IID_CASH).Name;
 
             // A buy-now that is not priced in item 2 is shown because of a level limit, so the
             // message takes the required level instead of a currency name.
