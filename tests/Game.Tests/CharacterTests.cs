@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 6 to 10: the player's characters, from the lobby of a player who has been through the first start.</summary>
+    /// <summary>The player's characters, from the lobby of a player who has been through the first start.</summary>
     public class CharacterTests
     {
         // Bubblegum is the third character of StageSetCharacter's list, bought for 80 of the 100 diamonds.

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The Kakao build (GAME_BUILD_TYPE=Korea_Kakao) against the stand-in server: jobs 1 and 2 (its log-in and terms), 16, 25, 35, 36.</summary>
+    /// <summary>The Kakao build (GAME_BUILD_TYPE=Korea_Kakao) against the stand-in server: its log-in and terms, the rank brag, the friend invite, the message switch and the log-out.</summary>
     public class KakaoTests
     {
         const string Login = "wait 10;tap Button_AccessTerm;tap Button_InfomationAgreement;tap sp_btn_Kakao;wait 8;tap Button_Close;wait 1;tap Close;wait 1;";

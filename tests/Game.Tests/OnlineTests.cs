@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The online jobs: the README's start with GAME_SERVER_URL naming the stand-in server (stubs/GameServer) on a free loopback port.</summary>
+    /// <summary>Online: the README's start with GAME_SERVER_URL naming the stand-in server (stubs/GameServer) on a free loopback port.</summary>
     public class OnlineTests
     {
         static int FreePort()

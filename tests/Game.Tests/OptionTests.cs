@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 33-37: the option popup from the lobby, driven through the start.</summary>
+    /// <summary>The option popup from the lobby, driven through the start.</summary>
     public class OptionTests
     {
         const string Option = "wait 5;tap Button_Option;wait 1;";

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 11 and 12: choosing an episode on the episode map, buying a pre-run booster in the run lobby.</summary>
+    /// <summary>Choosing an episode on the episode map, buying a pre-run booster in the run lobby.</summary>
     public class RunLobbyTests
     {
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 13: Space in a run goes through TomInGameInputManager.UseSkill to the runner's SkillManager and the InGameSkill
+    /// <summary>Space in a run goes through TomInGameInputManager.UseSkill to the runner's SkillManager and the InGameSkill
     /// below it; nothing is printed of it, so the test looks at the skill itself.</summary>
     [Collection("engine")]
     public class RunSkillTests

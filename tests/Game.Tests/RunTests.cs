@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 13 and 15 from the start (24, the tutorial run, is StartTests'): a run from the lobby that ends by HP drain or at the episode's end.</summary>
+    /// <summary>From the start (the tutorial run is StartTests'): a run from the lobby that ends by HP drain or at the episode's end.</summary>
     public class RunTests
     {
         internal const string ToRun = "wait 4;tap Button_Run;wait 2;tap Button_AdventureRun;wait 12;show";
@@ -74,7 +74,7 @@ namespace Game.Tests
         }
     }
 
-    /// <summary>Job 14 from the start: episode 1's portal phase holds the chase, battle and rush portals in the left, middle and
+    /// <summary>From the start: episode 1's portal phase holds the chase, battle and rush portals in the left, middle and
     /// right lanes, so the lane the runner keeps decides the wave; each plays to its end and the run goes on until the result.</summary>
     public class RunWaveTests
     {

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 19 and 20 (jobs.md): the shop from the lobby, its tabs and ListItemShop buy buttons; the store pays only when a test says so.</summary>
+    /// <summary>The shop from the lobby, its tabs and ListItemShop buy buttons; the store pays only when a test says so.</summary>
     public class ShopTests
     {
         [Fact]

@@ -45,7 +45,7 @@ namespace Game.Tests
             Assert.Equal(LocalizationMgr.GetMessage(-303), GameObject.Find("StageBasicPopup/sp_txt_text").GetComponent<Text>().text);
         }
 
-        /// <summary>Issue 14's paid case: the one place that tells the stand-in store to pay.</summary>
+        /// <summary>The paid case: the one place that tells the stand-in store to pay.</summary>
         [Fact]
         public void ATestPaidPurchaseIsGrantedThroughTheReceiptCheckAndTheOfflineStream()
         {

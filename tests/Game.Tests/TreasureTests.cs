@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 26 to 32 (jobs.md): treasures and the item inventory, on the treasure, pieces and shards the first run's tutorial quest gives.</summary>
+    /// <summary>Treasures and the item inventory, on the treasure, pieces and shards the first run's tutorial quest gives.</summary>
     public class TreasureTests
     {
         const string Treasures = "wait 5;tap Button_Treasure;wait 2;";

@@ -1,4 +1,4 @@
-// Stand-in for Unity's prefab assets: working replacement that builds a plain view (DESIGN.md, "Plain views") into a dormant GameObject hierarchy, written for this headless build.
+// Stand-in for Unity's prefab assets: working replacement that builds a plain view (README.md, "Plain views") into a dormant GameObject hierarchy, written for this headless build.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
