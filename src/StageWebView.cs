@@ -97,9 +97,6 @@ public class StageWebView : RennoTro.Stage, RennoTro.IListener
 				
 				sp_img_TodayOff.transform.parent.gameObject.SetActive(false);
 				sp_img_ShowToday.gameObject.SetActive(false);
-
-				// Clears isInit so OpenURL loads the page again even if one was loaded before.
-				isInit = false;
 			}
 		}
 		// Loads the page and sizes it before the canvas sort order is set.

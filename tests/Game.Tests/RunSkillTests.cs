@@ -17,7 +17,6 @@ namespace Game.Tests
         public void SpaceUsesTheRunnersSkill()
         {
             InProcess.Fresh();
-            UIBuilderMgr.DicUIBuilders.Clear();
             typeof(Program).GetMethod("BuildScene", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { "OutGameScene" });
             EngineLoop.Run(30);
             foreach (string step in Start.LobbyTutorial.Split(';').Where(c => c.StartsWith("tap ")))
