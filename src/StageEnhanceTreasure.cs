@@ -424,8 +424,8 @@ public class StageEnhanceTreasure : RennoTro.Stage {
 				else
 				{ //maxcheck 강화 재시작
 					IsEnhanceCheck();
+					SetTreasureInfo();
 				}
-				SetTreasureInfo();
 			}
 		}, false);
 

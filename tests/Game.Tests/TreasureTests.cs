@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -59,6 +60,16 @@ namespace Game.Tests
             string again = Start.Run(dir, Treasures + "show");
             Assert.Contains("sp_txt_coin: 4,800", again);
             Assert.Matches("sp_txt_TreasureCount: Treasure Count[234]\n", again);
+        }
+
+        [Fact]
+        public void EnhancingToTheMaxStepEmptiesThePopup()
+        {
+            string next = "wait 5;tap StageEnhanceTreasureResult/Button_Close;wait 1;";
+            string output = Start.Run(Start.PlayerInLobby(), Treasures + "tap Button_Upgrade;wait 1;tap Button_EmptySlot;wait 1;tap sp_obj_ActiveInven;tap sp_btn_SelectBtn;wait 1;"
+                + string.Concat(Enumerable.Repeat("tap sp_btn_CoinBtn;" + next, 6)) + string.Concat(Enumerable.Repeat("tap sp_btn_CashBtn;" + next, 3)) + "show");
+            Assert.EndsWith("sp_txt_TreasureName: Treasure Name", output.Substring(0, output.LastIndexOf("\nsp_txt_Level")));
+            Assert.DoesNotContain("Exception", output);
         }
 
         [Fact]
