@@ -58,10 +58,10 @@ public class ATMob : ATCharacter
         {
             for (int i = 0; i < (dropItem.DropItemNumber + addCount); i++)
             {
+                Vector3 p = new Vector3(UnityEngine.Random.Range(this.GetPosition().x - 0.2f, this.GetPosition().x + 0.2f), 0f, UnityEngine.Random.Range(this.GetPosition().z - 2f, this.GetPosition().z + 2f));
+                Tangent.Game.InGameObject obj = ((TomInGameManager) InGameManager.Instance).AddItem(p, dropItem.DropItemId);
                 if (dropItem.DropItemId == 0x30d41)
                 {
-                    Vector3 p = new Vector3(UnityEngine.Random.Range(this.GetPosition().x - 0.2f, this.GetPosition().x + 0.2f), 0f, UnityEngine.Random.Range(this.GetPosition().z - 2f, this.GetPosition().z + 2f));
-                    Tangent.Game.InGameObject obj = ((TomInGameManager) InGameManager.Instance).AddItem(p, dropItem.DropItemId);
                     obj.SetScale(Vector3.one * 0.5f);
                 }
             }
