@@ -31,11 +31,12 @@ public class ListItemTreasureMaterial : ListItem
 
 	private void SetUIUpdate()
 	{
+		sp_img_MaterialImg.sprite = MonoSingleton<DataMgr>.instance.GetSprite(m_IconName);
 		sp_txt_MeterialNnmber.text = LocalizationMgr.GetMessage(10216, m_ItemValue);
 	}
 
 	/// <summary>
-	/// Only stores the values. The amount text is written when the list calls OnListItemActivated.
+	/// Only stores the values. The icon and amount text are written when the list calls OnListItemActivated.
 	/// </summary>
 	public void Set(ItemInfo item, int ItemValue)
 	{
