@@ -43,19 +43,18 @@ public class StageCharacterEvolutionResult : Stage
         }
     }
     /// <summary>
-    /// Uses the same skill lookup as the evolution popup. If no ability matches the filter, Find
-    /// returns null and reading AbilityId throws.
+    /// Uses the same skill lookup as the evolution popup.
     /// </summary>
     void SettingUI()
     {
         int charIndex = StageSetCharacter.Instance.characterIndex;
         ItemInfo itemInfo = MonoSingleton<ItemTableMgr>.instance.GetItemData(charIndex);
 
-        AbilityInfo abilityInfo =
-             MonoSingleton<ItemTableMgr>.instance.GetAbilityData(itemInfo.ListItemAbility.Find(items => items.OpenIfEvolved == 1
-           && items.EnhanceType == ItemTableMgr.ItemAbility_EnhanceType.SkillLevel).AbilityId);
-        // When the ability data is missing, the skill name and icon keep whatever they showed
-        // before.
+        ItemAbilityInfo evolveSkill = itemInfo.ListItemAbility.Find(items => items.OpenIfEvolved == 1
+           && items.EnhanceType == ItemTableMgr.ItemAbility_EnhanceType.SkillLevel);
+        AbilityInfo abilityInfo = evolveSkill == null ? null : MonoSingleton<ItemTableMgr>.instance.GetAbilityData(evolveSkill.AbilityId);
+        // When no ability matches or its data is missing, the skill name and icon keep whatever
+        // they showed before.
         if (abilityInfo != null)
         {
             sp_txt_SkillName.text = abilityInfo.Name;
