@@ -347,7 +347,7 @@ public class StageQuest : Stage, IListener
         _questList = FilteringShowQuest(_questList);
 
         // Kept because setItemData reads episode rows from this filtered list, while daily and
-        // weekly rows are fetched again from PlayerData.
+        // weekly rows are fetched again from PlayerData, sorted here, and filtered again.
         if (type == PlayerData.QuestType.Normal)
             EpisodeQuestList = _questList;
 
@@ -366,9 +366,9 @@ public class StageQuest : Stage, IListener
     }
 
     /// <summary>
-    /// Only quests that have a table entry and at least one open-limit entry are returned. A
-    /// QuestId limit adds the quest once for each listed prerequisite quest that is cleared, and
-    /// any other limit type adds it once. A quest with an empty ListOpenLimit is never added.
+    /// Only quests that have a table entry and at least one open-limit entry are returned, each
+    /// once: a QuestId limit adds the quest when a listed prerequisite quest is cleared, and any
+    /// other limit type adds it. A quest with an empty ListOpenLimit is never added.
     /// </summary>
     List<PlayerData.UserQuest> FilteringShowQuest(List<PlayerData.UserQuest> src)
     {
@@ -387,13 +387,13 @@ public class StageQuest : Stage, IListener
                     {
                         for (int k = 0; k < _QuestInfo.ListOpenLimit[j].Value.Length; ++k )
                         { 
-                            if( MonoSingleton<PlayerData>.instance.IsClearQuest(_QuestInfo.ListOpenLimit[j].Value[k]) == true )
+                            if( MonoSingleton<PlayerData>.instance.IsClearQuest(_QuestInfo.ListOpenLimit[j].Value[k]) == true && !_returnList.Contains(src[i]) )
                             {
                                 _returnList.Add(src[i]);
                             }
                         }
                     }
-                    else
+                    else if (!_returnList.Contains(src[i]))
                     {
                         _returnList.Add(src[i]);
                     }
@@ -471,16 +471,20 @@ public class StageQuest : Stage, IListener
 	}
 
     /// <summary>
-    /// Comparer for List.Sort. Lower IsTakeReward sorts first. When item1 is unclaimed, a quest
+    /// Comparer for List.Sort. Lower IsTakeReward sorts first. Among unclaimed quests, a quest
     /// whose Postcondition.Value is at or below its progress (flag 0) comes before one still short
-    /// of it (flag 1). Equal flags fall back to quest Id. For example, goal 10 with progress 10
-    /// gives flag 0 and sorts ahead of goal 10 with progress 3, which gives flag 1.
+    /// of it (flag 1). Equal flags and claimed pairs fall back to quest Id. For example, goal 10
+    /// with progress 10 gives flag 0 and sorts ahead of goal 10 with progress 3, which gives flag 1.
     /// </summary>
     public int ComplateQuest(PlayerData.UserQuest item1, PlayerData.UserQuest item2)
     {
         if (item1.IsTakeReward < item2.IsTakeReward)
         {
             return -1;
+        }
+        else if (item1.IsTakeReward > item2.IsTakeReward)
+        {
+            return 1;
         }
         else if (item1.IsTakeReward == 0)
         {
@@ -496,19 +500,15 @@ public class StageQuest : Stage, IListener
             {
                 return -1;
             }
-            else if ( item1Flag == item2Flag )
+            else if ( item1Flag > item2Flag )
             {
-                if(item1Info.Id < item2Info.Id)
-                {
-                    return -1;
-                }
+                return 1;
             }
 
         }
 
-        // Every case not decided above returns 1, including claimed pairs and the reverse of each
-        // ordering.
-        return 1;
+        // Claimed pairs and equal flags fall back to quest Id.
+        return item1.QuestId.CompareTo(item2.QuestId);
     }
 
     public void RefreshScrollItem()
@@ -968,13 +968,13 @@ public class StageQuest : Stage, IListener
             case "sp_obj_DailyQuestHolder": // Daily
                 {
                     _TypeTemp = PlayerData.QuestType.Daily;
-                    _questList = MonoSingleton<PlayerData>.instance.GetUserDailyQuestList();
+                    _questList = FilteringShowQuest(MonoSingleton<PlayerData>.instance.GetUserDailyQuestList());
                     break;
                 }
             case "sp_obj_WeeklyQuestHolder": // Weekly
                 {
                     _TypeTemp = PlayerData.QuestType.Weekly;
-                    _questList = MonoSingleton<PlayerData>.instance.GetUserWeeklyQuestList();
+                    _questList = FilteringShowQuest(MonoSingleton<PlayerData>.instance.GetUserWeeklyQuestList());
                     break;
                 }
             case "sp_obj_EpisodeQuestHolder": // Episode
