@@ -36,7 +36,8 @@ public class ListItemTreasureMaterial : ListItem
 	}
 
 	/// <summary>
-	/// Only stores the values. The icon and amount text are written when the list calls OnListItemActivated.
+	/// Only stores the values. The icon and amount text are written when the list calls
+	/// OnListItemActivated.
 	/// </summary>
 	public void Set(ItemInfo item, int ItemValue)
 	{
